@@ -1,0 +1,100 @@
+using InterOp.Model.Enums;
+
+namespace InterOp.Logic.Utils {
+    /// <summary>
+    /// Groups metric types by which filter dimensions apply to them; FilterOptions.Validate uses
+    /// these sets to reject filters a metric type cannot honour.
+    /// </summary>
+    public static class MetricTypeExtensions {
+
+        /// <summary>
+        /// Base metrics are the ones that can be split per base, so only these accept a Base
+        /// filter.
+        /// </summary>
+        public static bool IsBaseMetric(this MetricType metricsType) {
+            switch (metricsType) {
+                case MetricType.CalledByCycle:
+                case MetricType.ExtendedTile:
+                case MetricType.Corrected:
+                case MetricType.ErrorCount:
+                case MetricType.Index:
+                    return true;
+
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// Only these types carry per-channel values, so only they accept a Channel filter.
+        /// </summary>
+        public static bool IsChannelMetric(this MetricType metricsType) {
+            switch (metricsType) {
+                case MetricType.Intensity:
+                case MetricType.Scaling:
+                case MetricType.FWHMGridMetric:
+                    return true;
+
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// Read metrics are summarised per read, so Validate requires a Read filter for them.
+        /// </summary>
+        public static bool IsReadMetric(this MetricType metricsType) {
+            switch (metricsType) {
+                case MetricType.ReadQ20:
+                case MetricType.ReadQ30:
+                case MetricType.ReadQ40:
+                    return true;
+
+                default:
+                    return false;
+            }
+        }
+
+        public static bool IsPfGridMetric(this MetricType metricsType) {
+            switch (metricsType) {
+                case MetricType.Pf:
+                case MetricType.ClusterCountPf:
+                case MetricType.ReadPf:
+                case MetricType.PhasingPrePhasing:
+                case MetricType.PhasingPrePhasingApplied:
+                    return true;
+
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// A type can be both a channel and a cycle metric, as Intensity is; these sets overlap on
+        /// purpose.
+        /// </summary>
+        public static bool IsCycleMetric(this MetricType metricsType) {
+            switch (metricsType) {
+                case MetricType.Intensity:
+                case MetricType.Scaling:
+                case MetricType.FociMetric:
+                case MetricType.CalledByCycle:
+                case MetricType.Extraction:
+                case MetricType.PhasingTotalPhaseRate:
+                case MetricType.PhasingSignalDrop:
+                case MetricType.QScore:
+                case MetricType.ExtendedTile:
+                case MetricType.Corrected:
+                case MetricType.FWHMGridMetric:
+                    return true;
+
+                default:
+                    return false;
+            }
+        }
+
+        public static bool IsFwhmGridMetric(this MetricType metricsType) {
+            return metricsType == MetricType.FWHMGridMetric;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace InterOp.Model.Metrics
+{
+    /// <summary>
+    /// Stores the color matrix metrics
+    /// </summary>
+    public class ColorMatrixMetricSet : BaseCycleMetricSet<ColorMatrixMetric>
+    {
+    }
+}
