@@ -1,8 +1,6 @@
 using System;
 
 using InterOp.Model;
-using InterOp.Model.Analysis;
-using InterOp.Model.ExtractionModel;
 using InterOp.Model.Metrics;
 using InterOp.Logic.Metrics;
 
