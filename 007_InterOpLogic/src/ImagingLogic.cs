@@ -49,25 +49,25 @@ namespace InterOp.Logic
                 // field keeps its default.
                 if (!(Single.IsNaN(tileMetrics.ClusterDensity)))
                 {
-                    filledColumns[(int)ColumnsEnum.Density_k_per_mm2] = true;
+                    filledColumns[(int)ImagingTableColumnOrder.DensityKPermm2] = true;
                     // Densities are shown in thousands per mm2 to one decimal, e.g. 1234567
                     // becomes 1234.6.
                     c.DensityKPermm2 = (float)Math.Round(tileMetrics.ClusterDensity / 1000.0, 1);
                 }
                 if (!(Single.IsNaN(tileMetrics.ClusterDensityPf)))
                 {
-                    filledColumns[(int)ColumnsEnum.Density_PF__k_per_mm2] = true;
+                    filledColumns[(int)ImagingTableColumnOrder.DensityPfKPermm2] = true;
                     c.DensityPfKPermm2 = (float)Math.Round(tileMetrics.ClusterDensityPf / 1000.0, 1);
                 }
                 if (!(Single.IsNaN(tileMetrics.ClusterCount)))
                 {
-                    filledColumns[(int)ColumnsEnum.Clusters_k] = true;
+                    filledColumns[(int)ImagingTableColumnOrder.ClusterCountK] = true;
                     c.ClusterCountK = (float)Math.Round(tileMetrics.ClusterCount / 1000.0, 1);
                 }
                 if (!(Single.IsNaN(tileMetrics.ClusterCountPf)))
                 {
-                    filledColumns[(int)ColumnsEnum.Clusters_PF__k] = true;
-                    filledColumns[(int)ColumnsEnum.Percent_Passing_clusters] = true;
+                    filledColumns[(int)ImagingTableColumnOrder.ClusterCountPfK] = true;
+                    filledColumns[(int)ImagingTableColumnOrder.PercentPassFilter] = true;
                     c.ClusterCountPfK = (float) Math.Round(tileMetrics.ClusterCountPf / 1000.0, 1);
                     // Percent passing filter divides by ClusterCount even when that is NaN or
                     // zero; the result is then NaN or infinity.
@@ -77,7 +77,7 @@ namespace InterOp.Logic
                 // the cycle selects them.
                 if (tileMetrics.PercentAligned.ContainsKey(read))
                 {
-                    filledColumns[(int)ColumnsEnum.Align_PhiX__] = true;
+                    filledColumns[(int)ImagingTableColumnOrder.PercentAligned] = true;
                     c.PercentAligned = (float)Math.Round(tileMetrics.PercentAligned[read], 1);
                 }
                 else
@@ -88,7 +88,7 @@ namespace InterOp.Logic
                 }
                 if (tileMetrics.PercentPrephasing.ContainsKey(read))
                 {
-                    filledColumns[(int)ColumnsEnum.Percent_Prephasing] = true;
+                    filledColumns[(int)ImagingTableColumnOrder.PercentPrephasing] = true;
                     c.PercentPrephasing = (float)Math.Round(tileMetrics.PercentPrephasing[read], 3);
                 }
                 else
@@ -97,7 +97,7 @@ namespace InterOp.Logic
                 }
                 if (tileMetrics.PercentPhasing.ContainsKey(read))
                 {
-                    filledColumns[(int)ColumnsEnum.Percent_Phasing] = true;
+                    filledColumns[(int)ImagingTableColumnOrder.PercentPhasing] = true;
                     c.PercentPhasing = (float)Math.Round(tileMetrics.PercentPhasing[read], 3);
                 }
             }
@@ -289,67 +289,67 @@ namespace InterOp.Logic
                 // only the first entry is checked.
                 if (dicEntries.Values.First().Section != int.MinValue)
                 {
-                    filledColumns[(int)ColumnsEnum.Section] = true;
+                    filledColumns[(int)ImagingTableColumnOrder.Section] = true;
                 }
                 // Location columns are flagged only when at least one entry exists.
-                filledColumns[(int)ColumnsEnum.Lane] = true;
-                filledColumns[(int)ColumnsEnum.Tile] = true;
-                filledColumns[(int)ColumnsEnum.Cycle] = true;
-                filledColumns[(int)ColumnsEnum.Surface] = true;
-                filledColumns[(int)ColumnsEnum.Swath] = true;
-                filledColumns[(int)ColumnsEnum.Read] = true;
-                filledColumns[(int)ColumnsEnum.Tile_number] = true;
+                filledColumns[(int)ImagingTableColumnOrder.Lane] = true;
+                filledColumns[(int)ImagingTableColumnOrder.Tile] = true;
+                filledColumns[(int)ImagingTableColumnOrder.Cycle] = true;
+                filledColumns[(int)ImagingTableColumnOrder.Surface] = true;
+                filledColumns[(int)ImagingTableColumnOrder.Swath] = true;
+                filledColumns[(int)ImagingTableColumnOrder.Read] = true;
+                filledColumns[(int)ImagingTableColumnOrder.TileNumber] = true;
             }
 
             if (registrationIsPresent)
             {
-                filledColumns[(int)ColumnsEnum.Affine_matrix_parameters] = true;
-                filledColumns[(int)ColumnsEnum.Subtile_offsets] = true;
+                filledColumns[(int)ImagingTableColumnOrder.AffineTransform] = true;
+                filledColumns[(int)ImagingTableColumnOrder.SubtileOffsets] = true;
             }
 
             if (qScoreDataIsPresent)
             {
-                filledColumns[(int)ColumnsEnum.Percent_greater_than_Q20] = true;
-                filledColumns[(int)ColumnsEnum.Percent_greater_than_Q30] = true;
+                filledColumns[(int)ImagingTableColumnOrder.PercentGreaterThanQ20] = true;
+                filledColumns[(int)ImagingTableColumnOrder.PercentGreaterThanQ30] = true;
             }
 
             if (extractionIsPresent)
             {
-                filledColumns[(int)ColumnsEnum.P90] = true;
-                filledColumns[(int)ColumnsEnum.FWHM] = true;
-                filledColumns[(int)ColumnsEnum.Time] = true;
+                filledColumns[(int)ImagingTableColumnOrder.P90] = true;
+                filledColumns[(int)ImagingTableColumnOrder.Fwhm] = true;
+                filledColumns[(int)ImagingTableColumnOrder.Time] = true;
             }
 
             if (errorIsPresent)
             {
-                filledColumns[(int)ColumnsEnum.Error_rate] = true;
+                filledColumns[(int)ImagingTableColumnOrder.ErrorRate] = true;
             }
 
             if (empiricalIsPresent)
             {
                 // Empirical phasing fills these two normalized signal columns.
-                filledColumns[(int)ColumnsEnum.CurrentCycleSignalNormalized] = true;
-                filledColumns[(int)ColumnsEnum.PreviousCycleSignalNormalized] = true;
+                filledColumns[(int)ImagingTableColumnOrder.PercentPhasingWeight] = true;
+                filledColumns[(int)ImagingTableColumnOrder.PercentPrephasingWeight] = true;
             }
 
             if (imageIsPresent)
             {
-                filledColumns[(int)ColumnsEnum.Post_Signal_Intensity_Contrast_Maximum] = true;
-                filledColumns[(int)ColumnsEnum.Post_Signal_Intensity_Contrast_Minimum] = true;
+                filledColumns[(int)ImagingTableColumnOrder.MaximumContrast] = true;
+                filledColumns[(int)ImagingTableColumnOrder.MinimumContrast] = true;
             }
 
             if (correctedIntensityIsPresent)
             {
-                filledColumns[(int)ColumnsEnum.Bases] = true;
-                filledColumns[(int)ColumnsEnum.No_Calls] = true;
-                filledColumns[(int)ColumnsEnum.Intensity_Mean_Called] = true;
-                filledColumns[(int)ColumnsEnum.Intensity_Mean_All] = true;
-                filledColumns[(int)ColumnsEnum.Intensity_Signal_To_Noise] = true;
+                filledColumns[(int)ImagingTableColumnOrder.PercentBase] = true;
+                filledColumns[(int)ImagingTableColumnOrder.PercentNoCalls] = true;
+                filledColumns[(int)ImagingTableColumnOrder.Called] = true;
+                filledColumns[(int)ImagingTableColumnOrder.Corrected] = true;
+                filledColumns[(int)ImagingTableColumnOrder.SignalToNoise] = true;
             }
 
             if (colorMatrixIsPresent)
             {
-                filledColumns[(int)ColumnsEnum.Matrix_color_correction] = true;
+                filledColumns[(int)ImagingTableColumnOrder.ColorMatrix] = true;
             }
 
             // Entries appear in dictionary order, not sorted by lane, tile or cycle.

@@ -39,7 +39,7 @@ namespace InterOp.Logic
             // zero extraction intensity for each cycle and channel
             if (runData.ExtractionData.HasData)
             {
-                feasibleIssues[(int)IssueColumnOrder.Extraction] = true;
+                feasibleIssues[(int)IssueColumnOrder.ZeroP90] = true;
                 var keys = runData.ExtractionData.AllKeys;
                 foreach (var id in keys)
                 {
@@ -49,14 +49,14 @@ namespace InterOp.Logic
                     for (int channel = 0; channel < runData.Run.Flowcell.ImageChannels.Count; channel++)
                     {
                         if (metric.Intensities[channel] == 0)
-                            AddIssue(issues, id, metric.Lane, metric.Tile, metric.Cycle, (int)IssueColumnOrder.Extraction, runData.Run.Flowcell.TileNamingMethod);
+                            AddIssue(issues, id, metric.Lane, metric.Tile, metric.Cycle, (int)IssueColumnOrder.ZeroP90, runData.Run.Flowcell.TileNamingMethod);
                     }
                 }
             }
             // zero image contrast for both min and max for each cycle and channel
             if (runData.ImageData.HasData)
             {
-                feasibleIssues[(int)IssueColumnOrder.Image] = true;
+                feasibleIssues[(int)IssueColumnOrder.ZeroContrastMetrics] = true;
                 var keys = runData.ImageData.AllKeys;
                 foreach (var id in keys)
                 {
@@ -66,14 +66,14 @@ namespace InterOp.Logic
                         // Flagged only when min and max contrast are both zero. MinContrast must
                         // be at least as long as MaxContrast.
                         if (metric.MaxContrast[channel] == 0 && metric.MinContrast[channel] == 0)
-                            AddIssue(issues, id, metric.Lane, metric.Tile, metric.Cycle, (int)IssueColumnOrder.Image, runData.Run.Flowcell.TileNamingMethod);
+                            AddIssue(issues, id, metric.Lane, metric.Tile, metric.Cycle, (int)IssueColumnOrder.ZeroContrastMetrics, runData.Run.Flowcell.TileNamingMethod);
                     }
                 }
             }
             // Translation set to some huge value for each cycle and channel
             if (runData.RegistrationData.HasData)
             {
-                feasibleIssues[(int)IssueColumnOrder.Registration] = true;
+                feasibleIssues[(int)IssueColumnOrder.RegistrationFailure] = true;
                 var keys = runData.RegistrationData.AllKeys;
                 foreach (var id in keys)
                 {
@@ -83,7 +83,7 @@ namespace InterOp.Logic
                         // Only the first value of each row is tested. One row below -512 is enough
                         // to flag the tile and cycle.
                         if (affineMatrixRow[0] < -512f)
-                            AddIssue(issues, id, metric.Lane, metric.Tile, metric.Cycle, (int)IssueColumnOrder.Registration, runData.Run.Flowcell.TileNamingMethod);
+                            AddIssue(issues, id, metric.Lane, metric.Tile, metric.Cycle, (int)IssueColumnOrder.RegistrationFailure, runData.Run.Flowcell.TileNamingMethod);
                     }
                 }
             }
@@ -94,8 +94,8 @@ namespace InterOp.Logic
             // namely RTA 1.9
             if (runData.TileMetricData.HasData)
             {
-                feasibleIssues[(int)IssueColumnOrder.Clusters] = true;
-                feasibleIssues[(int)IssueColumnOrder.ClustersPF] = true;
+                feasibleIssues[(int)IssueColumnOrder.ZeroRawClusterCount] = true;
+                feasibleIssues[(int)IssueColumnOrder.ZeroPfClusterCount] = true;
                 var keys = runData.TileMetricData.AllKeys;
                 foreach (var id in keys)
                 {
@@ -110,7 +110,7 @@ namespace InterOp.Logic
                             // These flags share a row with the others only when this key matches
                             // the one the other collections give for that lane, tile and cycle.
                             var key = runData.CorrectedIntensityData.GetKey(metric.Lane, metric.Tile, cycle);
-                            AddIssue(issues, key, metric.Lane, metric.Tile, cycle, (int)IssueColumnOrder.Clusters, runData.Run.Flowcell.TileNamingMethod);
+                            AddIssue(issues, key, metric.Lane, metric.Tile, cycle, (int)IssueColumnOrder.ZeroRawClusterCount, runData.Run.Flowcell.TileNamingMethod);
                         }
                     }
                     if (metric.ClusterCountPf == 0)
@@ -118,7 +118,7 @@ namespace InterOp.Logic
                         for (int cycle = 1; cycle <= runData.GetMaxCycle(MetricType.ExtractionIntensity); cycle++)
                         {
                             var key = runData.CorrectedIntensityData.GetKey(metric.Lane, metric.Tile, cycle);
-                            AddIssue(issues, key, metric.Lane, metric.Tile, cycle, (int)IssueColumnOrder.ClustersPF, runData.Run.Flowcell.TileNamingMethod);
+                            AddIssue(issues, key, metric.Lane, metric.Tile, cycle, (int)IssueColumnOrder.ZeroPfClusterCount, runData.Run.Flowcell.TileNamingMethod);
                         }
                     }
                 }

@@ -4,6 +4,7 @@ using InterOp.Model.Metrics;
 using InterOp.Logic.Utils;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using InterOp.Logic.Metrics;
 
 namespace InterOp.Logic
@@ -571,7 +572,7 @@ namespace InterOp.Logic
         /// <param name="runMetric">Metric data as parsed by IntOp</param>
         /// <param name="metricsType">The type of metric to get the max cycle for</param>
         /// <returns>The maximum cycle based on the options and given metric type</returns>
-        public static int GetMaxCycle(this RunMetrics runMetric, MetricType metricsType)
+        public static int GetMaxCycle(this RunMetrics runMetric, MetricType metricsType = MetricType.Any)
         {
             if (!metricsType.IsCycleMetric())
             {
@@ -580,6 +581,13 @@ namespace InterOp.Logic
 
             switch (metricsType)
             {
+                case MetricType.Any:
+                    // The highest cycle any cycle metric set holds.
+                    return new[] { runMetric.ExtractionData.MaxCycle, runMetric.ImageData.MaxCycle, runMetric.QscoreData.MaxCycle,
+                                   runMetric.QscoreByLaneData.MaxCycle, runMetric.CollapsedQScoreData.MaxCycle, runMetric.ErrorData.MaxCycle,
+                                   runMetric.CorrectedIntensityData.MaxCycle, runMetric.RegistrationData.MaxCycle, runMetric.EmpiricalPhasingData.MaxCycle,
+                                   runMetric.ColorMatrixData.MaxCycle, runMetric.FwhmGridData.MaxCycle }.Max();
+
                 case MetricType.Correction:
                 case MetricType.Extraction:
                     return runMetric.ExtractionData.MaxCycle;

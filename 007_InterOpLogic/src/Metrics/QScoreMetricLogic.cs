@@ -286,7 +286,7 @@ namespace InterOp.Logic.Metrics
             {
                 // Fills each column in a bin's range from the bin's representative column; Lower
                 // below 1 is clamped to 1.
-                for (int cycle = System.Math.Max(1, bin.Lower); cycle <= bin.Upper; cycle++)
+                for (int cycle = System.Math.Max(1, (int)bin.Lower); cycle <= bin.Upper; cycle++)
                 {
                     for (int cycleIndex = 0; cycleIndex < maxCycle; cycleIndex++)
                     {

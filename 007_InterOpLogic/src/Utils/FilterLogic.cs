@@ -62,7 +62,7 @@ namespace InterOp.Logic.Utils
         /// Returns (lane, tile) pairs for lanes 1 to LaneCount. A tile is kept only if it passes
         /// every filter that is set; unset filters keep everything.
         /// </summary>
-        public static List<KeyValuePair<int, int>> GetFilteredTileSet(RunMetrics runMetrics, Model.Enums.MetricType metricType, FilterOptions filterOptions)
+        public static List<KeyValuePair<int, int>> GetFilteredTileSet(this RunMetrics runMetrics, Model.Enums.MetricType metricType, FilterOptions filterOptions)
         {
             var lanes = new List<KeyValuePair<int, int>>();
             for (int lane = 1; lane <= runMetrics.Run.Flowcell.LaneCount; lane++ )

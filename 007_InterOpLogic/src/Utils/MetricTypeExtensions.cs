@@ -75,6 +75,7 @@ namespace InterOp.Logic.Utils {
         /// </summary>
         public static bool IsCycleMetric(this MetricType metricsType) {
             switch (metricsType) {
+                case MetricType.Any:
                 case MetricType.Intensity:
                 case MetricType.Scaling:
                 case MetricType.FociMetric:

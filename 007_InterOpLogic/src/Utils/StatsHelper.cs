@@ -14,7 +14,7 @@ namespace InterOp.Logic.Utils
         /// NaN values are excluded from mean and deviation, but the list is sorted and passed to
         /// the median with them still in it.
         /// </summary>
-        public static StatsStruct GetStats(List<float> data)
+        public static StatsStruct GetStats(this List<float> data)
         {
             StatsStruct stats = new StatsStruct();
             int count = 0;

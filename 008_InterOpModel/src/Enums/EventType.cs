@@ -27,6 +27,15 @@ namespace InterOp.Model.Enums
         RtaCompleted,
         IntensityFileReading,
         IntensityFileWriting,
-        TemplateGenerationImageStored
+        TemplateGenerationImageStored,
+        // Names the event table uses for the same stored values.
+        BASECALLS_HANDOFF_WAIT = BasecallingAndQualityScoring,
+        COORD_HANDOFF_WAIT = RegistrationAndExtraction,
+        TILE_THREAD_NEIGHBOR_CORRECTION_FIND = NeighborCorrection,
+        TILE_THREAD_COLOUR_CORRECTION = ColorMatrixCorrection,
+        TILE_THREAD_ALIGNMENT_FIND = SequenceAlignment,
+        TILE_THREAD_BCL_WRITING = BclWriting,
+        URAP_INT_READ = IntensityFileReading,
+        URAP_INT_WRITE = IntensityFileWriting
     }
 }

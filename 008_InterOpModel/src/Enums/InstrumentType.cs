@@ -15,6 +15,7 @@ namespace InterOp.Model.Enums
 		HiSeq,
 		HiScan,
 		MiSeq,
-        NextSeq
+        NextSeq,
+        NextSeq500 = NextSeq
 	}
 }

@@ -82,5 +82,129 @@ namespace InterOp.Model.Enums
 
         [Description("Run Issues")]
         RunIssues,
+
+        // Names used by callers of other versions; appended so the values above keep their numbers.
+        Any,
+        AllAverageQscore,
+        AllGridMetrics,
+        AllHistograms,
+        AllPercentBasesAboveQscore,
+        AllQscoreHistograms,
+        AllQscoreMetrics,
+        AllQscoreSummary,
+        AllRegistrationMetrics,
+        AllTileSummary,
+        Base,
+        CalledByCycle,
+        ClusterCountPf,
+        [Description("Clusters PF")]
+        ClusterCount_Pf,
+        [Description("Density PF")]
+        ClusterDensityPf,
+        [Description("Density")]
+        ClusterDensityRaw,
+        [Description("Clusters")]
+        ClustersRaw,
+        Corrected,
+        CorrectedIntAll,
+        CorrectedIntCalled,
+        Correction,
+        [Description("Density")]
+        CountDensity,
+        Cycle,
+        [Description("Density")]
+        Density,
+        [Description("Density PF")]
+        DensityPF,
+        DensityPFDifference,
+        [Description("Density PF")]
+        Density_Pf,
+        [Description("Error Rate")]
+        ErrRate,
+        Error,
+        ErrorCount,
+        ExtendedTile,
+        Extraction,
+        ExtractionCorrectedIntensity,
+        ExtractionIntensity,
+        ExtractionNoise,
+        ExtractionV1,
+        FWHMByTile,
+        FWHMGridMetric,
+        FirstCycleIntensity,
+        FociMetric,
+        FocusingMetrics,
+        [Description("FWHM")]
+        Fwhm,
+        FwhmGrid,
+        HeatMap,
+        HighDensity,
+        ImagingTableCorrectedIntensity,
+        Index,
+        IndexMetrics,
+        IntensityCycle1,
+        Isree,
+        IssueCount,
+        NormalizedCorrectedIntensity,
+        NucMedian,
+        Occupied,
+        [Description("% Aligned")]
+        Percent,
+        [Description("% Base")]
+        PercentBase,
+        PercentBasesAboveQ30,
+        PercentHighQ,
+        PercentIntensity0,
+        PercentIntensityAfterN,
+        PercentIntensityAfterNCalled,
+        PercentNoCalls,
+        PercentPassFilter,
+        PercentPfByLane,
+        PercentPfByLaneByTile,
+        PercentPfBySurface,
+        PercentPfBySurfaceByTile,
+        PercentPfByTile,
+        [Description("% PF")]
+        PercentPfClusters,
+        [Description("% >Q30")]
+        PercentQ30,
+        PercentUnindentifiedClusters,
+        PercentUniquenessEstimation,
+        Pf,
+        [Description("Density PF")]
+        PfCountDensity,
+        [Description("Density PF")]
+        PfDensity,
+        PfGridMedian,
+        [Description("% Phasing")]
+        Phased,
+        PhasingCorrectedIntensity,
+        PhasingPrePhasing,
+        PhasingPrePhasingApplied,
+        [Description("% Phasing")]
+        PhasingRate,
+        PhasingSignalDrop,
+        PhasingTotalPhaseRate,
+        [Description("% Prephasing")]
+        Prephased,
+        PrephasingCorrectedIntensity,
+        [Description("% Prephasing")]
+        PrephasingRate,
+        [Description("% >Q20")]
+        Q20,
+        [Description("% >Q30")]
+        Q30,
+        QScoreHistogram,
+        QScoreMetric,
+        QScoreMetricBinned,
+        Qscore,
+        ReadPf,
+        ReadQ20,
+        ReadQ30,
+        ReadQ40,
+        Scaling,
+        StaticCorrectedIntensity,
+        TileControls,
+        Yield,
     }
 }

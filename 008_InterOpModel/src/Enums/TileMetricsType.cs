@@ -73,6 +73,17 @@ namespace InterOp.Model.Enums
         /// <value>
         /// The type of the tile metric control lane.
         /// </value>
-        ControlLane = 400
+        ControlLane = 400,
+
+        /// <summary>
+        /// Name the tile metrics writer uses for cluster density pf.
+        /// </summary>
+        ClusterPassingFilterDensity = ClusterDensityPf,
+
+        /// <summary>
+        /// Percent of bases at or above Q30, one code per read from here; no code the reader maps
+        /// to another value.
+        /// </summary>
+        PercentGT30 = 500
     }
 }

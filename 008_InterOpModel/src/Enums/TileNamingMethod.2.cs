@@ -21,5 +21,14 @@ namespace InterOp.Model.Enums
         /// Tile naming method based on the absolute tile number
         /// </summary>
         Absolute,
+        /// <summary>
+        /// Names used by callers of other versions for the same conventions: a surface digit
+        /// followed by three (FourDigit) or four (FiveDigit) digits; RunScan (no tile set in
+        /// RunInfo) leaves the method to be found from the data, as Unknown does.
+        /// </summary>
+        ThreeDigit = FourDigit,
+        FourAndEightDigit = FiveDigit,
+        EightDigit = FiveDigit,
+        RunScan = Unknown,
     }
 }
