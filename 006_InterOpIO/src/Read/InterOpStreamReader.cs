@@ -403,6 +403,51 @@ namespace InterOp.IO.Read
       return runMetricsData;
       #endregion
     }
+
+    /// <summary>
+    /// LoadRunData with a ready list of loaders; a null list loads every metric kind.
+    /// </summary>
+    public static RunMetrics LoadRunData(IMetricsSource metricsSource, Action<int> onLoadSuccess,
+        List<Action<RunMetrics, IMetricsSource>> metricsToLoad, bool loadInParallel)
+    {
+      return LoadRunData(metricsSource, onLoadSuccess, loadInParallel,
+        metricsToLoad == null ? (Func<RunMetrics, IMetricsSource, Action<int>, List<Action<RunMetrics, IMetricsSource>>>)null : (r, s, a) => metricsToLoad);
+    }
+
+    /// <summary>
+    /// Loads more metric sets into a run already loaded by LoadRunData, then finishes the model again.
+    /// </summary>
+    public static void LoadInterOps(RunMetrics runMetricsData, IMetricsSource metricsSource, bool loadInParallel,
+        List<Action<RunMetrics, IMetricsSource>> metricsToLoad)
+    {
+      try
+      {
+        if (loadInParallel)
+        {
+          Parallel.ForEach(metricsToLoad, (metricToLoadAction) =>
+          {
+            metricToLoadAction(runMetricsData, metricsSource);
+          });
+        }
+        else
+        {
+          foreach (var metricToLoadAction in metricsToLoad)
+          {
+            metricToLoadAction(runMetricsData, metricsSource);
+          }
+        }
+        if (runMetricsData.Run.Flowcell.TileNamingMethod == TileNamingMethod.Unknown)
+        {
+          RunHelper.UpdateTileNamingMethodFromData(runMetricsData);
+        }
+
+        RunMetricLogic.OnDataLoaded(runMetricsData);
+      }
+      catch (Exception e)
+      {
+        throw new Exception(string.Format("Unable to load data for run {0}: {1}", runMetricsData.Run.Name, e.Message), e);
+      }
+    }
     public static CollapsedQScoreMetricSet LoadCollapsedQualityMetrics(Stream reader, Action<int> readBytes)
     {
       // Initializing metric set with new object to ensure

@@ -10,7 +10,7 @@ namespace InterOp.IO.Utils
         public static InterOp.Model.Flowcell Map(InterOp.IO.Read.Serialized.Flowcell f)
         {
             // Counts below 1, including 0 from missing attributes, are raised to 1. With no
-            // TileSet, naming defaults to RunScan with no tiles. Enum.Parse is case-sensitive and
+            // TileSet, naming is Unknown with no tiles, to be found from the data. Enum.Parse is case-sensitive and
             // throws on a missing or unknown convention.
             var flowcell = new InterOp.Model.Flowcell
             {
@@ -20,7 +20,7 @@ namespace InterOp.IO.Utils
                 TileCount = System.Math.Max(1, f.TileCount),
                 SectionPerLane = System.Math.Max(1, f.SectionPerLane),
                 LanePerSection = System.Math.Max(1, f.LanePerSection),
-                TileNamingMethod = f.TileSet == null ? TileNamingMethod.RunScan : (TileNamingMethod)System.Enum.Parse(typeof(TileNamingMethod), f.TileSet.TileNamingConvention),
+                TileNamingMethod = f.TileSet == null ? TileNamingMethod.Unknown : (TileNamingMethod)System.Enum.Parse(typeof(TileNamingMethod), f.TileSet.TileNamingConvention),
                 Tiles = f.TileSet != null ? f.TileSet.Tiles : new List<string>()
             };
 

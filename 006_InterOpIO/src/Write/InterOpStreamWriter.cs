@@ -1031,14 +1031,14 @@ namespace InterOp.IO.Write
                 // subtract from the code.
                 rtv += (read - 1) * 2;
             }
-            else if (metric == TileMetricsType.ClusterPassingFilterDensity)
+            else if (metric == TileMetricsType.ClusterDensityPf)
             {
                 // Shares the same step of 2 per read as cluster density.
                 rtv += (read - 1) * 2;
             }
 
-            // PercentGT30 codes step by 1 per read.
-            if (metric == TileMetricsType.PercentGT30) //Scale up metrics for each read
+            // Percent aligned codes step by 1 per read.
+            if (metric == TileMetricsType.PercentAligned) //Scale up metrics for each read
             {
                 rtv += (read - 1);
             }

@@ -16,6 +16,11 @@ namespace InterOp.Model.Metrics
         public byte Version { get; set; }
 
         /// <summary>
+        /// Whether the run folder had the file this set is read from
+        /// </summary>
+        public bool DataSourceExists { get; set; }
+
+        /// <summary>
         /// returns all metrics in the set
         /// </summary>
         public IEnumerable<T> AllMetrics 
