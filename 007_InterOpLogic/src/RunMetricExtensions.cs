@@ -181,6 +181,8 @@ namespace InterOp.Logic
             switch (metricsType)
             {
                 case MetricType.Correction:
+                case MetricType.FWHM:
+                case MetricType.Fwhm:
                     // Correction and Extraction both read the same extraction record; only the
                     // last argument of GetChannelValue differs (true for Correction).
                     ExtractionMetric m = runMetric.ExtractionData.GetMetric(lane, tile, cycle);
@@ -192,6 +194,11 @@ namespace InterOp.Logic
                     break;
 
                 case MetricType.Extraction:
+                case MetricType.Intensity:
+                case MetricType.ExtractionIntensity:
+                case MetricType.ExtractionV1:
+                case MetricType.IntensityCycle1:
+                case MetricType.FirstCycleIntensity:
                     m = runMetric.ExtractionData.GetMetric(lane, tile, cycle);
 
                     if (m != null)
@@ -201,6 +208,7 @@ namespace InterOp.Logic
                     }
                     break;
                 case MetricType.ErrorRate:
+                case MetricType.ErrRate:
                     ErrorMetric e = runMetric.ErrorData.GetMetric(lane, tile, cycle);
 
                     if (e != null)
@@ -226,6 +234,7 @@ namespace InterOp.Logic
                     break;
 
                 case MetricType.PercentBase:
+                case MetricType.BasePercent:
                     CorrectedIntMetric call = runMetric.CorrectedIntensityData.GetMetric(lane, tile, cycle);
 
                     // The nucleotide check only matters if this metric is not marked as
@@ -237,6 +246,8 @@ namespace InterOp.Logic
                     break;
 
                 case MetricType.CorrectedIntAll:
+                case MetricType.CorrectedIntensity:
+                case MetricType.Corrected:
                     call = runMetric.CorrectedIntensityData.GetMetric(lane, tile, cycle);
 
                     if (call != null && nucleotide != null)
@@ -257,6 +268,8 @@ namespace InterOp.Logic
                     break;
 
                 case MetricType.CorrectedIntCalled:
+                case MetricType.CalledIntensity:
+                case MetricType.CalledByCycle:
                     call = runMetric.CorrectedIntensityData.GetMetric(lane, tile, cycle);
 
                     if (call != null && nucleotide != null)
@@ -266,6 +279,7 @@ namespace InterOp.Logic
                     break;
 
                 case MetricType.PercentIntensityAfterN:
+                case MetricType.PercentCorrectedInt:
                     call = runMetric.CorrectedIntensityData.GetMetric(lane, tile, cycle);
 
                     if (call != null && nucleotide != null)
@@ -275,6 +289,7 @@ namespace InterOp.Logic
                     break;
 
                 case MetricType.PercentIntensityAfterNCalled:
+                case MetricType.PercentCalledInt:
                     call = runMetric.CorrectedIntensityData.GetMetric(lane, tile, cycle);
 
                     if (call != null && nucleotide != null)
@@ -284,6 +299,7 @@ namespace InterOp.Logic
                     break;
 
                 case MetricType.Q30:
+                case MetricType.Q30Percent:
                     CollapsedQScoreMetric cqm = runMetric.CollapsedQScoreData.GetMetric(lane, tile, cycle);
                     QScoreMetric qm = null;
                     List<QScoreBin> bins = null;
@@ -327,6 +343,7 @@ namespace InterOp.Logic
                     break;
 
                 case MetricType.Q20:
+                case MetricType.Q20Percent:
                     cqm = runMetric.CollapsedQScoreData.GetMetric(lane, tile, cycle);
                     qm = null;
                     bins = null;
@@ -365,6 +382,7 @@ namespace InterOp.Logic
                     break;
 
                 case MetricType.QScore:
+                case MetricType.Qscore:
                     cqm = runMetric.CollapsedQScoreData.GetMetric(lane, tile, cycle);
                     qm = null;
                     bins = null;
@@ -490,6 +508,8 @@ namespace InterOp.Logic
             switch (metricsType)
             {
                 case MetricType.Density:
+                case MetricType.ClusterDensityRaw:
+                case MetricType.CountDensity:
                     // When the reported density is NaN or infinite, it is worked out from the
                     // cluster count divided by 5.759712; either way /1000 gives K/mm2, e.g.
                     // density 250000 gives 250.
@@ -497,19 +517,27 @@ namespace InterOp.Logic
                     break;
 
                 case MetricType.DensityPF:
+                case MetricType.Density_Pf:
+                case MetricType.PfDensity:
+                case MetricType.ClusterDensityPf:
                     laneVal = float.IsNaN(tm.ClusterDensityPf) || float.IsInfinity(tm.ClusterDensityPf) ? tm.ClusterCountPf / 5.759712f / 1000 : tm.ClusterDensityPf / 1000;  // Convert to K/mm2
                     break;
 
                 case MetricType.Clusters:
+                case MetricType.ClusterCount:
+                case MetricType.ClustersRaw:
                     // E.g. 1,500,000 clusters gives 1.5.
                     laneVal = tm.ClusterCount / 1000000F;  // Convert to millions
                     break;
 
                 case MetricType.ClustersPF:
+                case MetricType.ClusterCountPF:
+                case MetricType.ClusterCount_Pf:
                     laneVal = tm.ClusterCountPf / 1000000F;  // Convert to millions
                     break;
 
                 case MetricType.Percent:
+                case MetricType.PercentAligned:
                     // A read the tile has no aligned figure for gives NaN, and that tile is left
                     // out of the lane list.
                     if (tm.PercentAligned.ContainsKey(options.Read.Value))
@@ -519,6 +547,8 @@ namespace InterOp.Logic
                     break;
 
                 case MetricType.Phased:
+                case MetricType.PhasingRate:
+                case MetricType.PercentPhasing:
                     if (tm.PercentPhasing.ContainsKey(options.Read.Value))
                     {
                         laneVal = tm.PercentPhasing[options.Read.Value];
@@ -526,10 +556,18 @@ namespace InterOp.Logic
                     break;
 
                 case MetricType.Prephased:
+                case MetricType.PrephasingRate:
+                case MetricType.PercentPrephasing:
                     if (tm.PercentPrephasing.ContainsKey(options.Read.Value))
                     {
                         laneVal = tm.PercentPrephasing[options.Read.Value]; 
                     }
+                    break;
+
+                case MetricType.PercentPf:
+                case MetricType.PercentPassFilter:
+                    // PF clusters as a percent of all clusters; e.g. 750 of 1000 gives 75.
+                    laneVal = tm.ClusterCountPf / tm.ClusterCount * 100;
                     break;
 
                 case MetricType.Yield:
@@ -590,10 +628,19 @@ namespace InterOp.Logic
 
                 case MetricType.Correction:
                 case MetricType.Extraction:
+                case MetricType.Intensity:
+                case MetricType.ExtractionIntensity:
+                case MetricType.ExtractionV1:
+                case MetricType.IntensityCycle1:
+                case MetricType.FirstCycleIntensity:
+                case MetricType.FWHM:
+                case MetricType.Fwhm:
                     return runMetric.ExtractionData.MaxCycle;
 
                 case MetricType.Q20:
                 case MetricType.Q30:
+                case MetricType.Q20Percent:
+                case MetricType.Q30Percent:
                     // Q20 and Q30 read the collapsed cycle count when collapsed data exists, which
                     // GetCycleMetricValue also uses first.
                     if (!runMetric.CollapsedQScoreData.HasData)
@@ -604,6 +651,10 @@ namespace InterOp.Logic
                     return runMetric.CollapsedQScoreData.MaxCycle;
 
                 case MetricType.QScore:
+                case MetricType.Qscore:
+                case MetricType.QScoreHistogram:
+                case MetricType.QScoreMetric:
+                case MetricType.QScoreMetricBinned:
                     // QScore checks lane-level data, not collapsed data, for its cycle count.
                     if (!runMetric.QscoreByLaneData.HasData)
                     {
@@ -613,6 +664,7 @@ namespace InterOp.Logic
                     return runMetric.QscoreByLaneData.MaxCycle;
 
                 case MetricType.ErrorRate:
+                case MetricType.ErrRate:
                     return runMetric.ErrorData.MaxCycle;
 
                 case MetricType.PercentBase:
@@ -621,9 +673,17 @@ namespace InterOp.Logic
                 case MetricType.PercentIntensityAfterN:
                 case MetricType.PercentIntensityAfterNCalled:
                 case MetricType.SignalToNoise:
+                case MetricType.BasePercent:
+                case MetricType.CorrectedIntensity:
+                case MetricType.Corrected:
+                case MetricType.CalledIntensity:
+                case MetricType.CalledByCycle:
+                case MetricType.PercentCorrectedInt:
+                case MetricType.PercentCalledInt:
                     return runMetric.CorrectedIntensityData.MaxCycle;
 
                 case MetricType.FwhmGrid:
+                case MetricType.FWHMGridMetric:
                     return runMetric.FwhmGridData.MaxCycle;
             }
 

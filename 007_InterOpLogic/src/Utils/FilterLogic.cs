@@ -101,6 +101,15 @@ namespace InterOp.Logic.Utils
                 case Model.Enums.MetricType.AllQscoreHistograms:
                 case Model.Enums.MetricType.AllQscoreMetrics:
                 case Model.Enums.MetricType.AllQscoreSummary:
+                case Model.Enums.MetricType.QScore:
+                case Model.Enums.MetricType.Qscore:
+                case Model.Enums.MetricType.Q20:
+                case Model.Enums.MetricType.Q30:
+                case Model.Enums.MetricType.Q20Percent:
+                case Model.Enums.MetricType.Q30Percent:
+                case Model.Enums.MetricType.QScoreHistogram:
+                case Model.Enums.MetricType.QScoreMetric:
+                case Model.Enums.MetricType.QScoreMetricBinned:
                     // Falls back from full Q-score data to collapsed, then to by-lane, and returns
                     // an empty list when none has data.
                     if (runMetrics.QscoreData.HasData)
@@ -114,8 +123,17 @@ namespace InterOp.Logic.Utils
                     
                 case Model.Enums.MetricType.ExtractionIntensity:
                 case Model.Enums.MetricType.ExtractionNoise:
+                case Model.Enums.MetricType.Intensity:
+                case Model.Enums.MetricType.Extraction:
+                case Model.Enums.MetricType.Correction:
+                case Model.Enums.MetricType.FWHM:
+                case Model.Enums.MetricType.Fwhm:
+                case Model.Enums.MetricType.ExtractionV1:
+                case Model.Enums.MetricType.IntensityCycle1:
+                case Model.Enums.MetricType.FirstCycleIntensity:
                     return runMetrics.ExtractionData.GetTiles(lane);
                 case Model.Enums.MetricType.ErrorRate:
+                case Model.Enums.MetricType.ErrRate:
                     return runMetrics.ErrorData.GetTiles(lane);
                 case Model.Enums.MetricType.Base:
                 case Model.Enums.MetricType.ExtractionCorrectedIntensity:
@@ -124,6 +142,19 @@ namespace InterOp.Logic.Utils
                 case Model.Enums.MetricType.NormalizedCorrectedIntensity:
                 case Model.Enums.MetricType.PhasingCorrectedIntensity:
                 case Model.Enums.MetricType.PrephasingCorrectedIntensity:
+                case Model.Enums.MetricType.PercentBase:
+                case Model.Enums.MetricType.BasePercent:
+                case Model.Enums.MetricType.CorrectedIntAll:
+                case Model.Enums.MetricType.CorrectedIntensity:
+                case Model.Enums.MetricType.Corrected:
+                case Model.Enums.MetricType.CorrectedIntCalled:
+                case Model.Enums.MetricType.CalledIntensity:
+                case Model.Enums.MetricType.CalledByCycle:
+                case Model.Enums.MetricType.PercentIntensityAfterN:
+                case Model.Enums.MetricType.PercentCorrectedInt:
+                case Model.Enums.MetricType.PercentIntensityAfterNCalled:
+                case Model.Enums.MetricType.PercentCalledInt:
+                case Model.Enums.MetricType.SignalToNoise:
                     return runMetrics.CorrectedIntensityData.GetTiles(lane);
                 case Model.Enums.MetricType.AllTileSummary:
                 case Model.Enums.MetricType.AllRegistrationMetrics:
@@ -134,6 +165,30 @@ namespace InterOp.Logic.Utils
                 case Model.Enums.MetricType.PercentUnindentifiedClusters:
                 case Model.Enums.MetricType.DensityPFDifference:
                 case Model.Enums.MetricType.TileControls:
+                case Model.Enums.MetricType.Density:
+                case Model.Enums.MetricType.ClusterDensityRaw:
+                case Model.Enums.MetricType.CountDensity:
+                case Model.Enums.MetricType.DensityPF:
+                case Model.Enums.MetricType.Density_Pf:
+                case Model.Enums.MetricType.PfDensity:
+                case Model.Enums.MetricType.ClusterDensityPf:
+                case Model.Enums.MetricType.PfCountDensity:
+                case Model.Enums.MetricType.Clusters:
+                case Model.Enums.MetricType.ClusterCount:
+                case Model.Enums.MetricType.ClustersRaw:
+                case Model.Enums.MetricType.ClustersPF:
+                case Model.Enums.MetricType.ClusterCountPF:
+                case Model.Enums.MetricType.ClusterCount_Pf:
+                case Model.Enums.MetricType.Percent:
+                case Model.Enums.MetricType.PercentAligned:
+                case Model.Enums.MetricType.Phased:
+                case Model.Enums.MetricType.PhasingRate:
+                case Model.Enums.MetricType.PercentPhasing:
+                case Model.Enums.MetricType.Prephased:
+                case Model.Enums.MetricType.PrephasingRate:
+                case Model.Enums.MetricType.PercentPrephasing:
+                case Model.Enums.MetricType.Yield:
+                case Model.Enums.MetricType.PercentPf:
                     return runMetrics.TileMetricData.GetTiles(lane);
                     
                 case Model.Enums.MetricType.AllGridMetrics:
@@ -143,6 +198,8 @@ namespace InterOp.Logic.Utils
                 case Model.Enums.MetricType.NucMedian:
                     return runMetrics.PfGridData.GetTiles(lane);
                 case Model.Enums.MetricType.FocusingMetrics:
+                case Model.Enums.MetricType.FwhmGrid:
+                case Model.Enums.MetricType.FWHMGridMetric:
                     return runMetrics.FwhmGridData.GetTiles(lane);
                 // Each metric type needs a case here; any other value throws.
                 default:

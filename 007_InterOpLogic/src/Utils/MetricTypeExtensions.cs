@@ -18,6 +18,16 @@ namespace InterOp.Logic.Utils {
                 case MetricType.Corrected:
                 case MetricType.ErrorCount:
                 case MetricType.Index:
+                case MetricType.PercentBase:
+                case MetricType.BasePercent:
+                case MetricType.CorrectedIntAll:
+                case MetricType.CorrectedIntensity:
+                case MetricType.CorrectedIntCalled:
+                case MetricType.CalledIntensity:
+                case MetricType.PercentIntensityAfterN:
+                case MetricType.PercentCorrectedInt:
+                case MetricType.PercentIntensityAfterNCalled:
+                case MetricType.PercentCalledInt:
                     return true;
 
                 default:
@@ -33,6 +43,14 @@ namespace InterOp.Logic.Utils {
                 case MetricType.Intensity:
                 case MetricType.Scaling:
                 case MetricType.FWHMGridMetric:
+                case MetricType.Extraction:
+                case MetricType.Correction:
+                case MetricType.FWHM:
+                case MetricType.Fwhm:
+                case MetricType.ExtractionIntensity:
+                case MetricType.ExtractionV1:
+                case MetricType.IntensityCycle1:
+                case MetricType.FirstCycleIntensity:
                     return true;
 
                 default:
@@ -87,6 +105,35 @@ namespace InterOp.Logic.Utils {
                 case MetricType.ExtendedTile:
                 case MetricType.Corrected:
                 case MetricType.FWHMGridMetric:
+                case MetricType.Correction:
+                case MetricType.FWHM:
+                case MetricType.Fwhm:
+                case MetricType.ExtractionIntensity:
+                case MetricType.ExtractionV1:
+                case MetricType.IntensityCycle1:
+                case MetricType.FirstCycleIntensity:
+                case MetricType.ErrorRate:
+                case MetricType.ErrRate:
+                case MetricType.PercentBase:
+                case MetricType.BasePercent:
+                case MetricType.CorrectedIntAll:
+                case MetricType.CorrectedIntensity:
+                case MetricType.CorrectedIntCalled:
+                case MetricType.CalledIntensity:
+                case MetricType.PercentIntensityAfterN:
+                case MetricType.PercentCorrectedInt:
+                case MetricType.PercentIntensityAfterNCalled:
+                case MetricType.PercentCalledInt:
+                case MetricType.SignalToNoise:
+                case MetricType.Q20:
+                case MetricType.Q20Percent:
+                case MetricType.Q30:
+                case MetricType.Q30Percent:
+                case MetricType.Qscore:
+                case MetricType.QScoreHistogram:
+                case MetricType.QScoreMetric:
+                case MetricType.QScoreMetricBinned:
+                case MetricType.FwhmGrid:
                     return true;
 
                 default:
