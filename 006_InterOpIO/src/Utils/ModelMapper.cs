@@ -10,8 +10,8 @@ namespace InterOp.IO.Utils
         public static InterOp.Model.Flowcell Map(InterOp.IO.Read.Serialized.Flowcell f)
         {
             // Counts below 1, including 0 from missing attributes, are raised to 1. With no
-            // TileSet, naming is Unknown with no tiles, to be found from the data. Enum.Parse is case-sensitive and
-            // throws on a missing or unknown convention.
+            // TileSet, naming is Unknown (found later from the data) with no tiles. Enum.Parse is
+            // case-sensitive and throws on a missing or unknown convention.
             var flowcell = new InterOp.Model.Flowcell
             {
                 LaneCount = System.Math.Max(1, f.LaneCount),
