@@ -253,7 +253,7 @@ namespace Ralnedex.InterOp
                     for (int t = 0; !zoomed && t < flowcellData.TileValuesByLane[l].Length; t++)
                     {
                         if (flowcellData.TileNamesByLane[l][t] == null) continue;
-                        FlowcellControl.ZoomHandler((float)flowcellData.TileValuesByLane[l][t], flowcellData.Axis.Min, flowcellData.Axis.Max,
+                        FlowcellControl.ZoomHandler(flowcellData.TileValuesByLane[l][t], flowcellData.Axis.Min, flowcellData.Axis.Max,
                                        flowcellData.Title,
                                        flowcellData.LaneValues[l],
                                        flowcellData.TileNamesByLane[l][t]);

@@ -17,7 +17,8 @@ namespace InterOp.Plot.Logic
     {
         Candlestick,
         Line,
-        Bar
+        Bar,
+        Trendline
     }
 
 }

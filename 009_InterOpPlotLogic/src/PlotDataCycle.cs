@@ -65,7 +65,7 @@ namespace InterOp.Plot.Logic
                     var series = seriesList[idx];
                     series.Title = runMetrics.Run.Flowcell.ImageChannels[idx];
                     series.Color = ((Channel) mapping[idx]).ToString();
-                    series.TypeEnum = SeriesType.Line;
+                    series.TypeEnum = SeriesType.Trendline;
                     plotData.Series.Add(series);
                 }
             }
@@ -78,7 +78,7 @@ namespace InterOp.Plot.Logic
                     series.Title = bases[idx].ToString();
                     // Colours for bases reuse the Channel enum names by ordinal position.
                     series.Color = ((Channel) idx).ToString();
-                    series.TypeEnum = SeriesType.Line;
+                    series.TypeEnum = SeriesType.Trendline;
                     plotData.Series.Add(series);
                 }
             }

@@ -226,7 +226,7 @@ namespace InterOp.Plot.Logic
                                 {
                                     for (var yBinIdx = 0; yBinIdx < numGridsY; yBinIdx++)
                                     {
-                                        values[xBinIdx, yBinIdx] += metric.Fwhm[index][xBinIdx, yBinIdx];
+                                        values[xBinIdx, yBinIdx] += metric.Fwhm[index][yBinIdx * numGridsX + xBinIdx];
                                     }
                                 }
                             }

@@ -71,8 +71,8 @@ namespace InterOp.Plot.Logic
                         {
                             for (int j = 0; j < numberGridsY; j++)
                             {
-                                cycleSum[i] += metric.Fwhm[channelIndex][i, j];
-                                laneSum[j] += metric.Fwhm[channelIndex][i, j];
+                                cycleSum[i] += metric.Fwhm[channelIndex][j * numberGridsX + i];
+                                laneSum[j] += metric.Fwhm[channelIndex][j * numberGridsX + i];
                             }
                         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using InterOp.Logic.Metrics;
-using InterOp.Logic.Sequencing;
 using InterOp.Logic.Utils;
 using InterOp.Model;
 using InterOp.Model.Enums;
