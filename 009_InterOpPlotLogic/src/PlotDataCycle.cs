@@ -105,7 +105,7 @@ namespace InterOp.Plot.Logic
                         {
                             // A channel or base with no values in this cycle gets no point,
                             // leaving a gap in its line rather than a zero.
-                            seriesList[idx].Add(new Point(cycle,values.ToArray().mean()));
+                            seriesList[idx].Add(new Point(cycle,MathSupportFunctions.mean(values.ToArray())));
                         }
                     }
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using InterOp.Logic.Metrics;
+using InterOp.Logic;
 using InterOp.Logic.Utils;
 using InterOp.Model;
 using InterOp.Model.Enums;
@@ -52,8 +53,9 @@ namespace InterOp.Plot.Logic
                 return null;
             }
 
-            string unit;
-            var distribution = QScoreMetricLogic.GetDistribution(runMetrics, filterOptions, firstCycle, lastCycle, out unit);
+            // GetDistribution sums the counts in millions.
+            string unit = "millions";
+            var distribution = QScoreMetricLogic.GetDistribution(runMetrics, filterOptions, firstCycle, lastCycle);
             // Starts at 1 so the x-axis maximum stays positive when every bin is empty.
             var max = 1;
             var bins = QScoreMetricLogic.GetBins(runMetrics);
