@@ -383,6 +383,8 @@ namespace InterOp.Logic
 
                 case MetricType.QScore:
                 case MetricType.Qscore:
+                case MetricType.QScoreMetric:
+                case MetricType.QScoreMetricBinned:
                     cqm = runMetric.CollapsedQScoreData.GetMetric(lane, tile, cycle);
                     qm = null;
                     bins = null;

@@ -123,13 +123,13 @@ namespace InterOp.Plot.Logic
             plotData.Axes.X.Max = maxCycle + 2;
 
             // FWHM is pinned at 6 regardless of the data.
-            if (metricsType == MetricType.Fwhm)
+            if (metricsType == MetricType.Fwhm || metricsType == MetricType.FWHM)
                 plotData.Axes.Y.Max = 6;
             // Cycle-1 intensity is capped at 5 but may shrink below that with the data.
             // PercentBase is shown up to at least 50.
-            if (metricsType == MetricType.IntensityCycle1)
+            if (metricsType == MetricType.IntensityCycle1 || metricsType == MetricType.FirstCycleIntensity)
                 plotData.Axes.Y.Max = System.Math.Min(5.0f, plotData.Axes.Y.Max);
-            if (metricsType == MetricType.PercentBase)
+            if (metricsType == MetricType.PercentBase || metricsType == MetricType.BasePercent)
                 plotData.Axes.Y.Max = System.Math.Max(50.0f, plotData.Axes.Y.Max);
 
             var titleParts = new List<string>();

@@ -142,6 +142,13 @@ namespace InterOp.Plot.Logic
                     case MetricType.PercentHighQ:
                     case MetricType.PercentQ30:
                     case MetricType.PercentAligned:
+                    case MetricType.Density:
+                    case MetricType.Density_Pf:
+                    case MetricType.ClusterCount:
+                    case MetricType.ClusterCount_Pf:
+                    case MetricType.PercentPf:
+                    case MetricType.PhasingRate:
+                    case MetricType.PrephasingRate:
                         value = runMetrics.GetLaneMetricValue(lane, tile, metricsType, filterOptions);
                         if (!float.IsNaN(value))
                         {
@@ -151,11 +158,14 @@ namespace InterOp.Plot.Logic
                                 allData.Add(value);
                         }
                         break;
-                    case MetricType.PercentPf:
-                    case MetricType.Density:
                     case MetricType.PfDensity:
                     case MetricType.PfCountDensity:
                     case MetricType.CountDensity:
+                    case MetricType.PercentPfByTile:
+                    case MetricType.PercentPfByLane:
+                    case MetricType.PercentPfByLaneByTile:
+                    case MetricType.PercentPfBySurface:
+                    case MetricType.PercentPfBySurfaceByTile:
                         var pfGridMetric = runMetrics.PfGridData.GetMetric(lane, tile);
 
                         if (pfGridMetric != null)
@@ -168,20 +178,25 @@ namespace InterOp.Plot.Logic
                                     switch (metricsType)
                                     {
                                         case MetricType.Density:
+                                        case MetricType.PercentPfByLaneByTile:
                                         value = pfGridMetric.ClusterCount[xBinIdx, yBinIdx]/
                                                       runMetrics.PfGridData.LocsAreaInMm;
                                         break;
                                         case MetricType.PfDensity:
+                                        case MetricType.PercentPfBySurface:
                                             value = pfGridMetric.PfClusterCount[xBinIdx, yBinIdx]/
                                                           runMetrics.PfGridData.LocsAreaInMm;
                                             break;
                                         case MetricType.CountDensity:
+                                        case MetricType.PercentPfByTile:
                                             value = pfGridMetric.ClusterCount[xBinIdx, yBinIdx];
                                             break;
                                         case MetricType.PfCountDensity:
+                                        case MetricType.PercentPfByLane:
                                             value = pfGridMetric.PfClusterCount[xBinIdx, yBinIdx];
                                             break;
                                         case MetricType.PercentPf:
+                                        case MetricType.PercentPfBySurfaceByTile:
                                             // Zero raw clusters gives 0% instead of dividing by
                                             // zero. For example, 75 PF out of 100 raw gives 75%.
                                             value = pfGridMetric.ClusterCount[xBinIdx, yBinIdx] == 0
@@ -202,6 +217,7 @@ namespace InterOp.Plot.Logic
                         }
                         break;
                     case MetricType.FwhmGrid:
+                    case MetricType.FWHMByTile:
                         // FWHM is averaged over every matching cycle and every selected channel
                         // for this tile. For example, 2 cycles with 4 channels gives count = 8.
                         var numChannels = runMetrics.Run.Flowcell.ImageChannels.Count;

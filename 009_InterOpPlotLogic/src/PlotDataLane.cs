@@ -61,10 +61,10 @@ namespace InterOp.Plot.Logic
             }
 
             // Raw density and raw count get a second box per lane for their PF counterpart.
-            if (metricsType == MetricType.ClusterDensityRaw || metricsType == MetricType.ClustersRaw)
+            if (metricsType == MetricType.ClusterDensityRaw || metricsType == MetricType.Density || metricsType == MetricType.ClustersRaw || metricsType == MetricType.ClusterCount)
             {
                 var metrics2 =
-                     runMetrics.GetLaneMetrics(metricsType == MetricType.ClusterDensityRaw ? MetricType.ClusterDensityPf : MetricType.ClustersPF,filterOptions);
+                     runMetrics.GetLaneMetrics(metricsType == MetricType.ClusterDensityRaw || metricsType == MetricType.Density ? MetricType.ClusterDensityPf : MetricType.ClustersPF,filterOptions);
                 for (var idx = 0; idx < metrics2.Length; idx++)
                 {
                     if (metrics2[idx].Count != 0)
@@ -93,9 +93,9 @@ namespace InterOp.Plot.Logic
             }
 
             plotData.Axes.X.Title = "Lane";
-            if (metricsType == MetricType.ClusterDensityRaw )
+            if (metricsType == MetricType.ClusterDensityRaw || metricsType == MetricType.Density)
                 plotData.Axes.Y.Title = "Cluster Density (K/mm2)";
-            else if (metricsType == MetricType.ClustersRaw)
+            else if (metricsType == MetricType.ClustersRaw || metricsType == MetricType.ClusterCount)
                 plotData.Axes.Y.Title = "Cluster Count";
             else
                 plotData.Axes.Y.Title = metricsType.GetDescription();

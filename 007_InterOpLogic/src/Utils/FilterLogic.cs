@@ -189,6 +189,7 @@ namespace InterOp.Logic.Utils
                 case Model.Enums.MetricType.PercentPrephasing:
                 case Model.Enums.MetricType.Yield:
                 case Model.Enums.MetricType.PercentPf:
+                case Model.Enums.MetricType.IssueCount:
                     return runMetrics.TileMetricData.GetTiles(lane);
                     
                 case Model.Enums.MetricType.AllGridMetrics:
@@ -196,10 +197,16 @@ namespace InterOp.Logic.Utils
                 case Model.Enums.MetricType.HighDensity:
                 case Model.Enums.MetricType.PfGridMedian:
                 case Model.Enums.MetricType.NucMedian:
+                case Model.Enums.MetricType.PercentPfByTile:
+                case Model.Enums.MetricType.PercentPfByLane:
+                case Model.Enums.MetricType.PercentPfByLaneByTile:
+                case Model.Enums.MetricType.PercentPfBySurface:
+                case Model.Enums.MetricType.PercentPfBySurfaceByTile:
                     return runMetrics.PfGridData.GetTiles(lane);
                 case Model.Enums.MetricType.FocusingMetrics:
                 case Model.Enums.MetricType.FwhmGrid:
                 case Model.Enums.MetricType.FWHMGridMetric:
+                case Model.Enums.MetricType.FWHMByTile:
                     return runMetrics.FwhmGridData.GetTiles(lane);
                 // Each metric type needs a case here; any other value throws.
                 default:

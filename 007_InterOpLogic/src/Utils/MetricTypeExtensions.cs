@@ -43,6 +43,8 @@ namespace InterOp.Logic.Utils {
                 case MetricType.Intensity:
                 case MetricType.Scaling:
                 case MetricType.FWHMGridMetric:
+                case MetricType.FwhmGrid:
+                case MetricType.FWHMByTile:
                 case MetricType.Extraction:
                 case MetricType.Correction:
                 case MetricType.FWHM:
@@ -66,6 +68,8 @@ namespace InterOp.Logic.Utils {
                 case MetricType.ReadQ20:
                 case MetricType.ReadQ30:
                 case MetricType.ReadQ40:
+                case MetricType.PhasingRate:
+                case MetricType.PrephasingRate:
                     return true;
 
                 default:
@@ -80,6 +84,14 @@ namespace InterOp.Logic.Utils {
                 case MetricType.ReadPf:
                 case MetricType.PhasingPrePhasing:
                 case MetricType.PhasingPrePhasingApplied:
+                case MetricType.PercentPfByTile:
+                case MetricType.PercentPfByLane:
+                case MetricType.PercentPfByLaneByTile:
+                case MetricType.PercentPfBySurface:
+                case MetricType.PercentPfBySurfaceByTile:
+                case MetricType.CountDensity:
+                case MetricType.PfCountDensity:
+                case MetricType.PfDensity:
                     return true;
 
                 default:
@@ -134,6 +146,7 @@ namespace InterOp.Logic.Utils {
                 case MetricType.QScoreMetric:
                 case MetricType.QScoreMetricBinned:
                 case MetricType.FwhmGrid:
+                case MetricType.FWHMByTile:
                     return true;
 
                 default:
@@ -142,7 +155,7 @@ namespace InterOp.Logic.Utils {
         }
 
         public static bool IsFwhmGridMetric(this MetricType metricsType) {
-            return metricsType == MetricType.FWHMGridMetric;
+            return metricsType == MetricType.FWHMGridMetric || metricsType == MetricType.FwhmGrid || metricsType == MetricType.FWHMByTile;
         }
     }
 }
