@@ -65,7 +65,7 @@ namespace InterOp.Plot.Logic
                     var series = seriesList[idx];
                     series.Title = runMetrics.Run.Flowcell.ImageChannels[idx];
                     series.Color = ((Channel) mapping[idx]).ToString();
-                    series.TypeEnum = SeriesType.Line;
+                    series.TypeEnum = SeriesType.Trendline;
                     plotData.Series.Add(series);
                 }
             }
@@ -78,7 +78,7 @@ namespace InterOp.Plot.Logic
                     series.Title = bases[idx].ToString();
                     // Colours for bases reuse the Channel enum names by ordinal position.
                     series.Color = ((Channel) idx).ToString();
-                    series.TypeEnum = SeriesType.Line;
+                    series.TypeEnum = SeriesType.Trendline;
                     plotData.Series.Add(series);
                 }
             }
@@ -105,7 +105,7 @@ namespace InterOp.Plot.Logic
                         {
                             // A channel or base with no values in this cycle gets no point,
                             // leaving a gap in its line rather than a zero.
-                            seriesList[idx].Add(new Point(cycle,values.ToArray().mean()));
+                            seriesList[idx].Add(new Point(cycle,MathSupportFunctions.mean(values.ToArray())));
                         }
                     }
                 }
@@ -123,13 +123,13 @@ namespace InterOp.Plot.Logic
             plotData.Axes.X.Max = maxCycle + 2;
 
             // FWHM is pinned at 6 regardless of the data.
-            if (metricsType == MetricType.Fwhm)
+            if (metricsType == MetricType.Fwhm || metricsType == MetricType.FWHM)
                 plotData.Axes.Y.Max = 6;
             // Cycle-1 intensity is capped at 5 but may shrink below that with the data.
             // PercentBase is shown up to at least 50.
-            if (metricsType == MetricType.IntensityCycle1)
+            if (metricsType == MetricType.IntensityCycle1 || metricsType == MetricType.FirstCycleIntensity)
                 plotData.Axes.Y.Max = System.Math.Min(5.0f, plotData.Axes.Y.Max);
-            if (metricsType == MetricType.PercentBase)
+            if (metricsType == MetricType.PercentBase || metricsType == MetricType.BasePercent)
                 plotData.Axes.Y.Max = System.Math.Max(50.0f, plotData.Axes.Y.Max);
 
             var titleParts = new List<string>();
