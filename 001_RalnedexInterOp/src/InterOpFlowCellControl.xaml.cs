@@ -253,7 +253,7 @@ namespace Ralnedex.InterOp
                     for (int t = 0; !zoomed && t < flowcellData.TileValuesByLane[l].Length; t++)
                     {
                         if (flowcellData.TileNamesByLane[l][t] == null) continue;
-                        FlowcellControl.ZoomHandler((float)flowcellData.TileValuesByLane[l][t], flowcellData.Axis.Min, flowcellData.Axis.Max,
+                        FlowcellControl.ZoomHandler(flowcellData.TileValuesByLane[l][t], flowcellData.Axis.Min, flowcellData.Axis.Max,
                                        flowcellData.Title,
                                        flowcellData.LaneValues[l],
                                        flowcellData.TileNamesByLane[l][t]);
@@ -266,6 +266,32 @@ namespace Ralnedex.InterOp
                 chart.SetScale(flowcellData.Axis.Min, flowcellData.Axis.Max);
             chart.AddData(flowcellData);
             // Forces a redraw, since new chart data alone does not schedule one.
+            FlowcellControl.InvalidateVisual();
+        }
+
+        /// <summary>
+        /// Refreshes UI with the number of issues per tile.
+        /// </summary>
+        /// <param name="runData">InterOp Run</param>
+        /// <param name="issues">Issues of the run</param>
+        /// <param name="indexToPlot">0 for all issues, otherwise 1 above an IssueColumnOrder position</param>
+        public void RefreshIssuePlot(RunMetrics runData, System.Collections.Generic.List<RunIssues> issues, int indexToPlot)
+        {
+            if (runData == null) return;
+            var chart = FlowcellControl.FlowCellChart;
+
+            chart.NumLanes = runData.Run.Flowcell.LaneCount;
+            // Same layout as Refresh: both surfaces side by side unless a surface is chosen.
+            int numSwaths = runData.Run.Flowcell.SurfaceCount > 1 && FilterOptions.Surface != null
+                ? runData.Run.Flowcell.SwathCount
+                : runData.Run.Flowcell.SwathCount * runData.Run.Flowcell.SurfaceCount;
+            chart.SetLayout(runData.Run.Flowcell.TileCount * runData.Run.Flowcell.SectionPerLane, numSwaths,
+                            runData.Run.Flowcell.TileCount, runData.Run.Flowcell.SectionPerLane, runData.Run.Flowcell.LanePerSection);
+            chart.ClearData();
+            var flowcellData = PlotDataFlowcellIssues.GetPlotData(runData, issues, FilterOptions, indexToPlot);
+            if (!FixScale)
+                chart.SetScale(flowcellData.Axis.Min, flowcellData.Axis.Max);
+            chart.AddData(flowcellData);
             FlowcellControl.InvalidateVisual();
         }
     }

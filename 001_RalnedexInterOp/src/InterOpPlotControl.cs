@@ -283,6 +283,53 @@ namespace Ralnedex.InterOp
         }
 
         /// <summary>
+        /// Plots each series of the data as a line over the cycles, with a legend of the series
+        /// titles. Null data leaves the plot as it is.
+        /// </summary>
+        public void RefreshCyclePlot(PlotData data)
+        {
+            if (data == null) return;
+
+            PlotControl.SimplePlot.GraphObjects.Clear();
+            if (!FixScale)
+            {
+                PlotControl.SimplePlot.MaxX = data.Axes.X.Max;
+                PlotControl.SimplePlot.MaxY = data.Axes.Y.Max;
+                PlotControl.SimplePlot.MinX = data.Axes.X.Min;
+                PlotControl.SimplePlot.MinY = data.Axes.Y.Min;
+            }
+
+            var legend = new Dictionary<string, System.Windows.Media.Color>();
+            foreach (var series in data.Series)
+            {
+                // Series colours may be names ("Blue") or hex strings ("#9BC4E5").
+                var strokeColor = (System.Windows.Media.Color) ColorConverter.ConvertFromString(series.Color);
+                legend.Add(series.Title, strokeColor);
+                var pointSet = new GraphPointSet(PlotControl.SimplePlot, strokeColor) {LinkDots = true};
+                foreach (var pData in series.DataPoints)
+                    pointSet.AddPoint(new System.Windows.Point(pData.XValue, pData.MaxValue), (int) pData.XValue);
+            }
+            // ReSharper disable once ObjectCreationAsStatement
+            new PlotLegend(PlotControl.SimplePlot, legend);
+
+            PlotControl.SimplePlot.RecalculateAxes();
+            PlotControl.SimplePlot.RecalculateObjects();
+            PlotControl.SimplePlot.XLabel = data.Axes.X.Title;
+            PlotControl.SimplePlot.YLabel = data.Axes.Y.Title;
+            PlotControl.SimplePlot.Title = data.Title;
+            PlotControl.InvalidateVisual();
+        }
+
+        /// <summary>
+        /// Removes every object from the plot.
+        /// </summary>
+        public void ClearPlot()
+        {
+            PlotControl.SimplePlot.GraphObjects.Clear();
+            PlotControl.InvalidateVisual();
+        }
+
+        /// <summary>
         /// Chooses the plot kind from MetricsType. The listed metric types go to the lane view, the
         /// histogram type gets its own view, and every other type becomes a per-cycle plot.
         /// MetricsType must be set before the run data, because changing it alone does not redraw.

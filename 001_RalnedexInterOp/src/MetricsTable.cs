@@ -18,7 +18,7 @@ namespace Ralnedex.InterOp
         /// <summary>
         /// Underlying data is a list of TableEntry objects
         /// </summary>
-        public List<TableEntry> Data { get { return _data; } }
+        public List<TableEntry> Data { get { return _data; } set { _data = value; } }
 
         /// <summary>
         /// Number of rows in the table, based on underlying data

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Media;
 using InterOp.Plot.Logic;
 using Color = System.Windows.Media.Color;
+using Point = System.Windows.Point;
 
 namespace Ralnedex.InterOp.UI.WPF
 {

@@ -43,7 +43,7 @@ namespace Ralnedex.InterOp.UI.WPF
         {
             // Fills _feasibleIssues as a side effect; ResetTable and the indexer both rely on it,
             // so this must run before ResetTable.
-            var _unsortedTableEntries = RunIssueLogic.GetRunIssues(runData, ref _feasibleIssues);
+            var _unsortedTableEntries = RunIssueLogic.GetRunIssues(runData, out _feasibleIssues);
             _fiveDigitTileNames = runData.Run.Flowcell.TileNamingMethod == global::InterOp.Model.Enums.TileNamingMethod.FiveDigit;
             // Rows are ordered by tile first, then lane, then cycle.
             _data = _unsortedTableEntries.OrderBy(o => o.Tile).ThenBy(o => o.Lane).ThenBy(o => o.Cycle).ToList();
@@ -162,6 +162,7 @@ namespace Ralnedex.InterOp.UI.WPF
         }
         
     }
+#if OLDER_METRICS_TABLE // older copy of Ralnedex.InterOp.MetricsTable (001), which is the one built
     /// <summary>
     ///     Implements the <see cref="ITable" /> interface for the <see cref="RunMetrics" />
     /// </summary>
@@ -383,4 +384,5 @@ namespace Ralnedex.InterOp.UI.WPF
 
         
     }
+#endif
 }

@@ -85,7 +85,7 @@ namespace VelocityAnalysisPanelWPF
                                 break;
                             case "-t":
                                 Globals.Flowcell.LoadData(null, RunMetricsLoadOption.Images);
-                                var table = new MetricsTable();
+                                var table = new Ralnedex.InterOp.MetricsTable();
                                 table.ConstructTable(Globals.Flowcell.RunData, useIluminaOnly);
                                 using (var writer = new System.IO.StreamWriter(outputFile))
                                 {

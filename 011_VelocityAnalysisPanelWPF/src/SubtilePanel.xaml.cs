@@ -174,8 +174,8 @@ namespace VelocityAnalysisPanelWPF
                                                     AggregatePlotControlX.FilterOptions);
             // One PlotData feeds both plots. Bin 0 goes to the X plot and bin 1 to the Y plot, so
             // each must match the order in which PlotData fills its bins.
-            AggregatePlotControlX.RefreshBin(plotData, 0);
-            AggregatePlotControlY.RefreshBin(plotData, 1);
+            AggregatePlotControlX.RefreshPf(plotData, 0);
+            AggregatePlotControlY.RefreshPf(plotData, 1);
 
         }
 

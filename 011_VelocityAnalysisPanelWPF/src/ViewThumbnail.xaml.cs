@@ -43,7 +43,7 @@ namespace VelocityAnalysisPanelWPF
         }
         #region Private Member Variables
 
-        private readonly MetricsTable _thumbnailMetricsTable = new MetricsTable();
+        private readonly Ralnedex.InterOp.MetricsTable _thumbnailMetricsTable = new Ralnedex.InterOp.MetricsTable();
         private readonly List<RadioButton> _channelRBs = new List<RadioButton>();
         private readonly List<RadioButton> _scatterPlotRBs = new List<RadioButton>();
         #endregion
