@@ -136,7 +136,7 @@ namespace Ralnedex.LogicEvaluation
 		private int order = 0;		// For deleting - which number element of parent I am
 		private bool invertResult;  // logical not of the entire statement
 
-		private Node treeNode = new Node();
+		private UIUtils.TreeControl.Node treeNode = new UIUtils.TreeControl.Node();
 		private string name = "";
 		#endregion // Private Method Data
 
@@ -920,7 +920,7 @@ namespace Ralnedex.LogicEvaluation
 		/// Gets the corresponding version of this object in 
 		/// the object tree
 		/// </summary>
-		public Ralnedex.InterOp.Common.Node TreeNode
+		public UIUtils.TreeControl.Node TreeNode
 		{
 			get
 			{

@@ -1054,7 +1054,7 @@ namespace Ralnedex.Table
         _treeControl1.HeadNode.MouseOverLabel = _treeControl1.HeadNode.Label;
       }
 
-      Node nodeDisplay = new Node(_labelNodeName.Text);
+      TreeControl.Node nodeDisplay = new TreeControl.Node(_labelNodeName.Text);
       LogicNode logicalNode = new LogicNode();
 
       TableColumnType valType = TableColumnType.STRING;
@@ -1215,8 +1215,8 @@ namespace Ralnedex.Table
     /// </summary>
     private void RecursiveNodeAdd(LogicNode lNode)
     {
-      Node newParent = null;
-      newParent = new Node(lNode.NodeText);
+      TreeControl.Node newParent = null;
+      newParent = new TreeControl.Node(lNode.NodeText);
       lNode.TreeNode = newParent;
       newParent.Tag = lNode;
       if (newParent.Parent == null)

@@ -20,7 +20,7 @@ namespace UIUtils
       public bool IsSelected = false;
       public string MouseOverLabel = null;
       internal TreeControl TreeControl;
-      internal Node Parent;
+      public Node Parent;
       internal float x, y, Width, Height;
 
       public System.Collections.ArrayList Children = new ArrayList();
@@ -33,6 +33,14 @@ namespace UIUtils
         this.IsBranch = isbranch;
         this.MouseOverLabel = mouseoverlabel;
       }
+
+      public Node() { }
+
+      public Node(string label) { this.Label = label; }
+
+      public string Text { get { return Label; } set { Label = value; } }
+
+      public ArrayList Nodes { get { return Children; } }
 
       public Node AddChild(string label, object tag, bool isbranch)
       {
