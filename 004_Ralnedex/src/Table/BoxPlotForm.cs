@@ -796,7 +796,7 @@ namespace Ralnedex.Table
                         if (_tableControl.EventDispatcher != null &&
                             _tableControl.EventDispatcher.TheMarkings.GetMarkedRow(data.DataColumns[i].Indices[j]) != null)
                         {
-                            Table.TableControl.Marking marking = _tableControl.EventDispatcher.TheMarkings.GetMarkedRow(data.DataColumns[i].Indices[j]);
+                            RowMark marking = _tableControl.EventDispatcher.TheMarkings.GetMarkedRow(data.DataColumns[i].Indices[j]);
                             pointColor = marking.MarkColor;
                         }
                         _gps.AddPoint((float)i, yval, data.DataColumns[i].Labels[j], data.DataColumns[i].Indices[j],
@@ -966,7 +966,7 @@ namespace Ralnedex.Table
                 if (_tableControl.EventDispatcher != null &&
                     _tableControl.EventDispatcher.TheMarkings.GetMarkedRow(index) != null)
                 {
-                    Table.TableControl.Marking marking = _tableControl.EventDispatcher.TheMarkings.GetMarkedRow(index);
+                    RowMark marking = _tableControl.EventDispatcher.TheMarkings.GetMarkedRow(index);
                     pointColor = marking.MarkColor;
                 }
                 _gps.setColorForIndexWithLookup(index, pointColor);

@@ -8,6 +8,8 @@ using System.Windows.Forms;
 
 namespace Ralnedex.Table
 {
+	public delegate void SelectionChangedHandler();
+
 	public class DragDropListBox : System.Windows.Forms.UserControl
 	{
 		private System.Windows.Forms.VScrollBar vScrollBar1;
