@@ -28,7 +28,8 @@ namespace Ralnedex.Plotting
         public enum AxisOrientation
         {
             VERTICAL = 0,
-            HORIZONTAL
+            HORIZONTAL,
+            VERT = VERTICAL
         };
 
         public enum AxisLabelLocation
@@ -36,6 +37,7 @@ namespace Ralnedex.Plotting
             LEFTFLUSH = 0,
             CENTER,
             RIGHTFLUSH,
+            MIDDLE = CENTER
         }
 
         /// <summary>
