@@ -75,7 +75,7 @@ namespace VelocityAnalysisPanelWPF
             ComboBoxLogic.AddOptionsToComboBox(QHistLaneComboBox, new object[0], true);
             ComboBoxLogic.AddOptionsToComboBox(QHistReadComboBox, new object[0], true);
             ComboBoxLogic.AddOptionsToComboBox(QHistCycleComboBox, new object[0], true);
-            QHistControl.MetricsType = MetricType.QScoreMetricBinned;
+            QHistControl.MetricsType = MetricType.QScoreHistogram;
 
             //Initialize Qscore Heatmap --------------------------------------------------------
             QHeatmapControl.FontSize = 8;
