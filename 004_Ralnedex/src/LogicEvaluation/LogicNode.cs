@@ -614,7 +614,7 @@ namespace Ralnedex.LogicEvaluation
 						nodeText += item.Text;
 						firstpass = true;
 					}
-					nodeText += spaceChar + closeBranchChar;
+					nodeText += "" + spaceChar + closeBranchChar;
 					return nodeText;
 				}
 				else

@@ -4223,8 +4223,8 @@ namespace Ralnedex.Table
 
             while (e.MoveNext())
             {
-                RowMark r = e.Value as RowMark;
-                if (r.Name.Equals(markName))
+                string r = e.Value as string;
+                if (r.Equals(markName))
                 {
                     LogicNode ln = new LogicNode();
                     ln.Key = LogicNode.IndexKey;
