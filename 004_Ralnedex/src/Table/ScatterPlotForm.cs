@@ -66,6 +66,7 @@ namespace Ralnedex.Table
         #region members
         int _versionUpdateCounter;
         private List<DataRange> Ranges = new List<DataRange>();
+        private readonly object _updateLock = new object();
         private GraphPointSet _gps = null;
         GraphLine _bestfitline = null;
         #endregion members
@@ -220,7 +221,10 @@ namespace Ralnedex.Table
             object[] args = { (int)Parameter };
             try
             {
-                UpdatePlot(args);
+                // A column pick raises two picker events and so starts two updates; they run one
+                // after the other so the second clear is not mixed into the first one's points.
+                lock (_updateLock)
+                    UpdatePlot(args);
             }
             catch (Exception ex)
             {

@@ -1,0 +1,102 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Ralnedex.Plotting;
+using Ralnedex.Table;
+using Xunit;
+
+namespace Tests.Table
+{
+    [Collection("WinForms")]
+    public class ScatterPlotTests
+    {
+        [Fact]
+        public void PlotsOnePointPerRowAndFitsTheLine()
+        {
+            var d = new DateTime(2024, 1, 1);
+            var table = new TableControl();
+            table.ITable = new FourColumnTable(new[] { 1, 2, 3, 4 }, new[] { 3f, 5f, 7f, 9f },
+                new[] { "a", "b", "c", "d" }, new[] { d, d, d, d });
+            var form = new ScatterPlotForm(table);
+            form.Show();
+            var graph = FourColumnTable.Find<TableGraphControl>(form, "baseGraph");
+            FourColumnTable.Find<CheckBox>(form, "cbShowBestFitLine").Checked = true;
+            // The plot updates once both axes are chosen.
+            FourColumnTable.Find<ColumnPicker>(form, "columnPickerYAxis").SelectColumn(1, -1);
+            FourColumnTable.Find<ColumnPicker>(form, "columnPickerXAxis").SelectColumn(0, -1);
+            Func<GraphPoint[]> points = () => graph.properties.GraphObjects.OfType<GraphPointSet>().SelectMany(s => s.Data).ToArray();
+            var equation = FourColumnTable.Find<Label>(form, "labelLineEquation");
+            FourColumnTable.Pump(() => points().Length == 4 && equation.Text != "");
+            Assert.Equal(new[] { 1f, 2f, 3f, 4f }, points().Select(p => p.X).OrderBy(x => x));
+            Assert.Equal(new[] { 3f, 5f, 7f, 9f }, points().OrderBy(p => p.X).Select(p => p.Y));
+            Assert.Equal("y = 2 x + 1", equation.Text);
+            Assert.Equal("Rsquared = 1", FourColumnTable.Find<Label>(form, "labelR2").Text);
+            form.Close();
+        }
+    }
+
+    [Collection("WinForms")]
+    public class BoxPlotTests
+    {
+        [Fact]
+        public void OneBoxPerLaneWithIndexQuartiles()
+        {
+            var d = new DateTime(2024, 1, 1);
+            var table = new TableControl();
+            table.ITable = new FourColumnTable(new[] { 1, 1, 1, 1, 1, 2, 2, 2, 2 }, new[] { 4f, 1f, 3f, 2f, 5f, 10f, 40f, 20f, 30f },
+                new string[9], Enumerable.Repeat(d, 9).ToArray());
+            var form = new BoxPlotForm(table);
+            form.Show();
+            var graph = FourColumnTable.Find<TableGraphControl>(form, "baseGraphControl1");
+            FourColumnTable.Find<ColumnPicker>(form, "columnPickerXAxis").SelectColumn(0, -1);
+            FourColumnTable.Find<ColumnPicker>(form, "columnPickerYAxis").SelectColumn(1, -1);
+            Func<object[]> boxes = () => graph.properties.GraphObjects.Cast<object>().Where(o => o.GetType().Name == "GraphBoxPlot").ToArray();
+            FourColumnTable.Pump(() => boxes().Length == 2);
+            Func<object, string, float> field = (o, n) => (float)o.GetType().GetField(n, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
+            var b = boxes();
+            Assert.Equal(2, b.Length);
+            Assert.Equal(new[] { 2f, 3f, 4f }, new[] { field(b[0], "_p25"), field(b[0], "_p50"), field(b[0], "_p75") });
+            Assert.Equal(new[] { 20f, 30f, 40f }, new[] { field(b[1], "_p25"), field(b[1], "_p50"), field(b[1], "_p75") });
+            form.Close();
+        }
+
+        [Fact]
+        public void ManualBinsAreTheRangesBetweenTheEdges()
+        {
+            var numeric = new BoxPlotBinForm.NumericBins();
+            var dates = new BoxPlotBinForm.DateBins();
+            var form = new BoxPlotBinForm(numeric, dates);
+            form.Show();
+            FourColumnTable.Find<TextBox>(form, "tbNumericEdges").Lines = new[] { "10", "0", "5" };
+            FourColumnTable.Find<Button>(form, "buttonOK").PerformClick();
+            Assert.Equal(2, numeric.NumericBinArray.Length);
+            BoxPlotForm.Category low = numeric.NumericBinArray[0].ToCategory();
+            Assert.True(low.Fits(0f, null));
+            Assert.False(low.Fits(5f, null));
+            Assert.True(numeric.NumericBinArray[1].ToCategory().Fits(5f, null));
+            Assert.Empty(dates.DateBinArray);
+        }
+    }
+
+    [Collection("WinForms")]
+    public class EventDispatcherTests
+    {
+        [Fact]
+        public void TwoTablesOnOneDispatcherFollowEachOthersOrderSelectionAndMarks()
+        {
+            var first = FourColumnTable.Control();
+            var second = new TableControl();
+            second.ITable = first.ITable;
+            first.EventDispatcher.Add(second, true);
+
+            first.SortByColumn(first.ITable.GetColumn(1), false, false);
+            Assert.Equal(first.DisplayRowOrder, second.DisplayRowOrder);
+
+            first.SelectRow(2, true);
+            Assert.Equal(first.SelectedRows, second.SelectedRows);
+
+            first.EventDispatcher.TheMarkings.MarkRow(4, "Flag");
+            Assert.Equal("Flag", second.EventDispatcher.TheMarkings.GetMarkedRow(4).Name);
+        }
+    }
+}
