@@ -10,8 +10,6 @@ using InterOp.Plot.Logic;
 using InterOp.Logic;
 using Ralnedex.InterOp;
 using InterOp.Logic.Utils;
-using InterOp.Model.Plot;
-using VelocityAnalysisPanelWPF.Model;
 
 using System.Globalization;
 #endregion

@@ -1,6 +1,11 @@
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
+[assembly: AssemblyVersion(VelocityAnalysisPanelWPF.AssemblyInfo.VersionString)]
+[assembly: AssemblyInformationalVersion(VelocityAnalysisPanelWPF.AssemblyInfo.VersionString)]
+[assembly: AssemblyCompany(VelocityAnalysisPanelWPF.AssemblyInfo.CompanyName)]
+[assembly: AssemblyProduct(VelocityAnalysisPanelWPF.AssemblyInfo.ApplicationName)]
+
 namespace VelocityAnalysisPanelWPF
 {
     // Application level strings

@@ -56,7 +56,7 @@ namespace VelocityAnalysisPanelWPF
 
 
 
-            RunDistortionSet distortionList = Globals.Flowcell.RunData.DistortionData;
+            List<RunDistortion> distortionList = Globals.Flowcell.RunData.DistortionData;
             if (distortionList == null)
             {
                 return;

@@ -77,11 +77,11 @@ namespace VelocityAnalysisPanelWPF
 
             RunDiagnosticsTableControl.HeaderHeight = 75;
             RunDiagnosticsTableControl.ITable = _runIssuesTable;
-            ComboBoxLogic.AddOptionsToComboBox(LaneComboBox);
-            ComboBoxLogic.AddOptionsToComboBox(SubsectionComboBox);
-            ComboBoxLogic.AddOptionsToComboBox(SwathComboBox);
+            ComboBoxLogic.AddOptionsToComboBox(LaneComboBox, 0);
+            ComboBoxLogic.AddOptionsToComboBox(SubsectionComboBox, 0);
+            ComboBoxLogic.AddOptionsToComboBox(SwathComboBox, 0);
             ComboBoxLogic.AddOptionsToComboBox(SurfaceComboBox, Enum.GetNames(typeof(Surface)));
-            ComboBoxLogic.AddOptionsToComboBox(CycleComboBox);
+            ComboBoxLogic.AddOptionsToComboBox(CycleComboBox, 0);
             ComboBoxLogic.AddOptionsToComboBox(PlotSelection, new object[] { "Issues by Cycle", "Flowcell Heatmap", "Distortion" }, false);
 
             DistortionCoefficientPlotLayout.Visibility = Visibility.Collapsed;
@@ -101,7 +101,7 @@ namespace VelocityAnalysisPanelWPF
 
             if (Globals.Flowcell == null) return;
             if (Globals.Flowcell.RunData == null) return;
-            PlotData ptsSet = PlotIssueByCycle.GetPlotData(_dataToPlot, _issuePlotLines, Globals.Flowcell.RunData.GetMaxCycle());
+            PlotData ptsSet = PlotIssueByCycle.GetPlotData(_dataToPlot, _issuePlotLines, Globals.Flowcell.RunData.GetMaxCycle(MetricType.Any));
 
             RunDiagnosticsCyclePlotControl.RefreshCyclePlot(ptsSet);
         }
@@ -285,7 +285,7 @@ namespace VelocityAnalysisPanelWPF
             if (Globals.Flowcell.RunData == null) return;
             // _feasibleIssues is filled here and read in the loop below, so this call must run
             // before that loop, which assumes one entry per IssueColumnOrder value.
-            _runIssuesTable.ConstructTable(Globals.Flowcell.RunData, ref _feasibleIssues);
+            _runIssuesTable.ConstructTable(Globals.Flowcell.RunData, out _feasibleIssues);
             RunDiagnosticsTableControl.ITable = _runIssuesTable;
 
             FilterTable();

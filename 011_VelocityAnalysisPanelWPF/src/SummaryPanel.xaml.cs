@@ -8,7 +8,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Ralnedex.InterOp.UI.WPF.Shared;
 using InterOp.Logic.Summary;
 using InterOp.Model;
 using InterOp.Model.Summary;

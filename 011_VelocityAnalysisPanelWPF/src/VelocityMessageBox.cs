@@ -1,7 +1,6 @@
 using System.Windows;
 
 using Ralnedex.UI.Style;
-using InterOp.Logic.Velocity;
 
 namespace VelocityAnalysisPanelWPF
 {
