@@ -145,7 +145,7 @@ namespace VelocityAnalysisPanelWPF
             // and is matched case-sensitively.
             if ((args.Length > 1 && args[1] == "-iuo") || (args.Length > 2 && args[2] == "-iuo"))
                 VelocityAnalysisPanelWPF.Properties.Settings.Default.RalnedexUseOnly = true;
-            this.StartupUri = new Uri("MainWindow.xaml", UriKind.Relative);
+            this.StartupUri = new Uri("src/MainWindow.xaml", UriKind.Relative);
         }
     }
 }

@@ -127,7 +127,7 @@ namespace VelocityAnalysisPanelWPF
             if (Directory.Exists(RunFolderTextBox.Text))
                 folderDialog.SelectedPath = RunFolderTextBox.Text;
 
-            if (FolderBrowserLauncher.ShowFolderBrowser(folderDialog) == DialogResult.OK)
+            if (FolderBrowserLauncher.ShowFolderBrowser(folderDialog) == System.Windows.Forms.DialogResult.OK)
             {
                 RunFolderTextBox.Text = folderDialog.SelectedPath;
                 LoadDataWithProgressBar();
