@@ -322,7 +322,7 @@ namespace VelocityAnalysisPanelWPF
                 // The selected tab index is read on the UI thread and passed to LoadData so the
                 // tab the user is looking at is loaded as part of the full load.
                 Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadStart(() => { selectedIndex = _TabControl.SelectedIndex; }));
-                Globals.Flowcell.LoadData((percent, msg) => InterOpMetrics_UpdateLoadStatus(this, new LoadMetricsEventArgs(msg, percent)), selectedIndex);
+                Globals.Flowcell.LoadData((percent, msg) => InterOpMetrics_UpdateLoadStatus(this, new LoadMetricsEventArgs(msg, percent * 100)), selectedIndex);
 
                 // Every tab is marked unloaded after a full load, so the next visit to any tab
                 // except the one reloaded below triggers OnTabChange to fetch its data.
@@ -470,7 +470,7 @@ namespace VelocityAnalysisPanelWPF
             try
             {
                 Globals.Flowcell.LoadInterOpsForTab(selectedIndex,
-                    (percent, msg) => InterOpMetrics_UpdateLoadStatus(this, new LoadMetricsEventArgs(msg, percent)));
+                    (percent, msg) => InterOpMetrics_UpdateLoadStatus(this, new LoadMetricsEventArgs(msg, percent * 100)));
                 FileAdapter_LoadCompleted(this, new EventArgs());
             }
             catch
