@@ -95,7 +95,7 @@ namespace VelocityAnalysisPanelWPF
                     {
                         loadConversion = SetupLoadConversion(tabToLoad, loadPercent);
                     }
-                    RunData = InterOpStreamReader.LoadRunData(FileSystemSource, loadConversion, MetricsToLoad.LoadMetrics(loadConversion, MetricsToLoad.GetAttributeFromTab(tabToLoad, Properties.Settings.Default.RalnedexUseOnly)), true);
+                    RunData = InterOpStreamReader.LoadRunData(FileSystemSource, loadConversion, true, (r, s, onLoad) => MetricsToLoad.LoadMetrics(onLoad, MetricsToLoad.GetAttributeFromTab(tabToLoad, Properties.Settings.Default.RalnedexUseOnly)));
                     ValidateData(RunData);
                     FileAdapter.OnLoadComplete();
                 }

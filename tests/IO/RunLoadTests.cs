@@ -26,7 +26,8 @@ namespace Tests.IO
 
         private static RunMetrics Load(string runFolder, List<Action<RunMetrics, IMetricsSource>> loaders = null, Action<int> onLoad = null)
         {
-            return InterOpStreamReader.LoadRunData(new FileSystemSource(runFolder, true), onLoad, loaders, true);
+            return InterOpStreamReader.LoadRunData(new FileSystemSource(runFolder, true), onLoad, true,
+                loaders == null ? null : (Func<RunMetrics, IMetricsSource, Action<int>, List<Action<RunMetrics, IMetricsSource>>>)((r, s, a) => loaders));
         }
 
         [Fact]

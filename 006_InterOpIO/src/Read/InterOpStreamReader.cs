@@ -405,16 +405,6 @@ namespace InterOp.IO.Read
     }
 
     /// <summary>
-    /// LoadRunData with a ready list of loaders; a null list loads every metric kind.
-    /// </summary>
-    public static RunMetrics LoadRunData(IMetricsSource metricsSource, Action<int> onLoadSuccess,
-        List<Action<RunMetrics, IMetricsSource>> metricsToLoad, bool loadInParallel)
-    {
-      return LoadRunData(metricsSource, onLoadSuccess, loadInParallel,
-        metricsToLoad == null ? (Func<RunMetrics, IMetricsSource, Action<int>, List<Action<RunMetrics, IMetricsSource>>>)null : (r, s, a) => metricsToLoad);
-    }
-
-    /// <summary>
     /// Loads more metric sets into a run already loaded by LoadRunData, then finishes the model again.
     /// </summary>
     public static void LoadInterOps(RunMetrics runMetricsData, IMetricsSource metricsSource, bool loadInParallel,
