@@ -245,6 +245,16 @@ namespace InterOp.Logic
                     }
                     break;
 
+                case MetricType.PercentNoCalls:
+                    call = runMetric.CorrectedIntensityData.GetMetric(lane, tile, cycle);
+
+                    // No-calls as a share of every cluster, called and uncalled together.
+                    if (call != null && call.TotalCalls() + call.GetNoCalls() != 0)
+                    {
+                        val = 100f * call.GetNoCalls() / (call.TotalCalls() + call.GetNoCalls());
+                    }
+                    break;
+
                 case MetricType.CorrectedIntAll:
                 case MetricType.CorrectedIntensity:
                 case MetricType.Corrected:
@@ -568,6 +578,7 @@ namespace InterOp.Logic
 
                 case MetricType.PercentPf:
                 case MetricType.PercentPassFilter:
+                case MetricType.PercentPfClusters:
                     // PF clusters as a percent of all clusters; e.g. 750 of 1000 gives 75.
                     laneVal = tm.ClusterCountPf / tm.ClusterCount * 100;
                     break;
@@ -682,6 +693,7 @@ namespace InterOp.Logic
                 case MetricType.CalledByCycle:
                 case MetricType.PercentCorrectedInt:
                 case MetricType.PercentCalledInt:
+                case MetricType.PercentNoCalls:
                     return runMetric.CorrectedIntensityData.MaxCycle;
 
                 case MetricType.FwhmGrid:

@@ -147,6 +147,7 @@ namespace InterOp.Plot.Logic
                     case MetricType.ClusterCount:
                     case MetricType.ClusterCount_Pf:
                     case MetricType.PercentPf:
+                    case MetricType.PercentPfClusters:
                     case MetricType.PhasingRate:
                     case MetricType.PrephasingRate:
                         value = runMetrics.GetLaneMetricValue(lane, tile, metricsType, filterOptions);

@@ -57,6 +57,18 @@ namespace Tests.PlotLogic
         }
 
         [Fact]
+        public void PercentNoCalls_ByCycleIsNoCallsOverAllClusters()
+        {
+            var run = PlotRun.New();
+            run.CorrectedIntensityData.AddMetric(new CorrectedIntMetric(1, 1101, 1) { CalledCounts = new uint[] { 10, 40, 20, 20, 10 } });
+            run.CorrectedIntensityData.MaxCycle = 1;
+
+            var plot = PlotDataCycle.GetPlotData(run, "PercentNoCalls", new FilterOptions(), false);
+
+            Assert.Equal(10f, ((Candlestick)plot.Series.Single().DataPoints.Single()).P50, 3);
+        }
+
+        [Fact]
         public void ByCycle_WithNoMetricsGivesAnEmptySeries()
         {
             var plot = PlotDataCycle.GetPlotData(PlotRun.New(), "ErrorRate", new FilterOptions(), false);

@@ -41,6 +41,18 @@ namespace Tests.PlotLogic
         }
 
         [Fact]
+        public void HeatMap_PercentPfClustersIsPfOverRawClusters()
+        {
+            var run = PlotRun.New();
+            PlotRun.AddTiles(run, new float[] { 100, 100, 100, 100 }, new float[] { 50, 75, 80, 90 });
+
+            var data = PlotDataFlowcell.GetPlotData(run, MetricType.PercentPfClusters, new FilterOptions { Read = 1 }, false);
+
+            Assert.Equal(75f, data.TileValuesByLane[0][1][0][0]);
+            Assert.Equal(90f, data.TileValuesByLane[1][1][0][0]);
+        }
+
+        [Fact]
         public void FlowcellData_AutoScaleIgnoresZeroAndRejectsOutOfRangeTiles()
         {
             var data = new FlowcellData(1, 1, 2);

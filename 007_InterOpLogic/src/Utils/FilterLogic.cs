@@ -155,6 +155,7 @@ namespace InterOp.Logic.Utils
                 case Model.Enums.MetricType.PercentIntensityAfterNCalled:
                 case Model.Enums.MetricType.PercentCalledInt:
                 case Model.Enums.MetricType.SignalToNoise:
+                case Model.Enums.MetricType.PercentNoCalls:
                     return runMetrics.CorrectedIntensityData.GetTiles(lane);
                 case Model.Enums.MetricType.AllTileSummary:
                 case Model.Enums.MetricType.AllRegistrationMetrics:
@@ -189,6 +190,7 @@ namespace InterOp.Logic.Utils
                 case Model.Enums.MetricType.PercentPrephasing:
                 case Model.Enums.MetricType.Yield:
                 case Model.Enums.MetricType.PercentPf:
+                case Model.Enums.MetricType.PercentPfClusters:
                 case Model.Enums.MetricType.IssueCount:
                     return runMetrics.TileMetricData.GetTiles(lane);
                     

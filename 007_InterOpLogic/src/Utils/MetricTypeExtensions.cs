@@ -137,6 +137,7 @@ namespace InterOp.Logic.Utils {
                 case MetricType.PercentIntensityAfterNCalled:
                 case MetricType.PercentCalledInt:
                 case MetricType.SignalToNoise:
+                case MetricType.PercentNoCalls:
                 case MetricType.Q20:
                 case MetricType.Q20Percent:
                 case MetricType.Q30:
