@@ -125,8 +125,9 @@ namespace Ralnedex.UI.Utils
         /// </summary>
         public void Start() {
             // ShowDialog blocks the caller until the form closes. Meanwhile the worker runs and
-            // normally closes the form through ProgressComplete.
-            _thr.Start();
+            // normally closes the form through ProgressComplete. The worker starts once the dialog
+            // is shown, so its updates and its close always find the window to marshal to.
+            Shown += delegate { _thr.Start(); };
             ShowDialog(_parent);
             // Skipped when the button already reads Done. UpdateProgress also sets Done once the
             // bar reaches its maximum, so a cancel at 100% is not reported as an abort.
