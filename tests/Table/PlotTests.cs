@@ -33,6 +33,38 @@ namespace Tests.Table
             Assert.Equal("Rsquared = 1", FourColumnTable.Find<Label>(form, "labelR2").Text);
             form.Close();
         }
+
+        [Fact]
+        public void RectangleDragSelectsThePointsInsideItAndTheirRows()
+        {
+            var d = new DateTime(2024, 1, 1);
+            var table = new TableControl();
+            table.ITable = new FourColumnTable(new[] { 1, 2, 3, 4 }, new[] { 3f, 5f, 7f, 9f },
+                new[] { "a", "b", "c", "d" }, new[] { d, d, d, d });
+            var form = new ScatterPlotForm(table);
+            form.Show();
+            var graph = FourColumnTable.Find<TableGraphControl>(form, "baseGraph");
+            FourColumnTable.Find<ColumnPicker>(form, "columnPickerYAxis").SelectColumn(1, -1);
+            FourColumnTable.Find<ColumnPicker>(form, "columnPickerXAxis").SelectColumn(0, -1);
+            Func<GraphPointSet> set = () => graph.properties.GraphObjects.OfType<GraphPointSet>().FirstOrDefault();
+            FourColumnTable.Pump(() => set() != null && set().Data.Length == 4);
+            graph.CurrentMode = BaseGraphControl.MouseMode.RECTANGLE;
+            var s = set();
+            var rows = Enumerable.Range(0, 4).Where(j => s.GetIndex(j) == 1 || s.GetIndex(j) == 2).ToArray();
+            var sp = s.ScreenPoints;
+            // Drag from below-left of row 1 to above-right of row 2 (a box with negative height).
+            int x0 = (int)rows.Min(j => sp[j].X) - 3, x1 = (int)rows.Max(j => sp[j].X) + 3;
+            int y0 = (int)rows.Max(j => sp[j].Y) + 3, y1 = (int)rows.Min(j => sp[j].Y) - 3;
+            Action<string, int, int> mouse = (name, x, y) => typeof(Control).GetMethod(name,
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(graph, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+            mouse("OnMouseDown", x0, y0);
+            mouse("OnMouseMove", x1, y1);
+            mouse("OnMouseUp", x1, y1);
+            Assert.Equal(new[] { 1, 2 }, Enumerable.Range(0, 4).Where(s.isHighlighted).Select(s.GetIndex).OrderBy(i => i));
+            Assert.Equal(new[] { 1, 2 }, table.SelectedRowIndices);
+            form.Close();
+        }
     }
 
     [Collection("WinForms")]
