@@ -372,28 +372,7 @@ namespace InterOp.IO.Read
           RunHelper.UpdateImageChannelsFromRunParameters(runMetricsData);
         }
  
-        if (loadInParallel)
-        {
-          Parallel.ForEach(metricsToLoad, (metricToLoadAction) =>
-          {
-              metricToLoadAction(runMetricsData, metricsSource);
-          });
-        }
-        else
-        {
-          foreach (var metricToLoadAction in metricsToLoad)
-          {
-            metricToLoadAction(runMetricsData, metricsSource);
-          }
-        }
-        if (runMetricsData.Run.Flowcell.TileNamingMethod == TileNamingMethod.Unknown)
-        {
-            RunHelper.UpdateTileNamingMethodFromData(runMetricsData);
-        }
-
-        RunMetricLogic.OnDataLoaded(runMetricsData);
-
-
+        LoadMetricSets(runMetricsData, metricsSource, loadInParallel, metricsToLoad);
       }
       catch (Exception e)
       {
@@ -412,32 +391,43 @@ namespace InterOp.IO.Read
     {
       try
       {
-        if (loadInParallel)
-        {
-          Parallel.ForEach(metricsToLoad, (metricToLoadAction) =>
-          {
-            metricToLoadAction(runMetricsData, metricsSource);
-          });
-        }
-        else
-        {
-          foreach (var metricToLoadAction in metricsToLoad)
-          {
-            metricToLoadAction(runMetricsData, metricsSource);
-          }
-        }
-        if (runMetricsData.Run.Flowcell.TileNamingMethod == TileNamingMethod.Unknown)
-        {
-          RunHelper.UpdateTileNamingMethodFromData(runMetricsData);
-        }
-
-        RunMetricLogic.OnDataLoaded(runMetricsData);
+        LoadMetricSets(runMetricsData, metricsSource, loadInParallel, metricsToLoad);
       }
       catch (Exception e)
       {
         throw new Exception(string.Format("Unable to load data for run {0}: {1}", runMetricsData.Run.Name, e.Message), e);
       }
     }
+
+    /// <summary>
+    /// Runs the loaders into the run, works out the tile naming if the run info left it unknown,
+    /// then finishes the model.
+    /// </summary>
+    private static void LoadMetricSets(RunMetrics runMetricsData, IMetricsSource metricsSource, bool loadInParallel,
+        List<Action<RunMetrics, IMetricsSource>> metricsToLoad)
+    {
+      if (loadInParallel)
+      {
+        Parallel.ForEach(metricsToLoad, (metricToLoadAction) =>
+        {
+          metricToLoadAction(runMetricsData, metricsSource);
+        });
+      }
+      else
+      {
+        foreach (var metricToLoadAction in metricsToLoad)
+        {
+          metricToLoadAction(runMetricsData, metricsSource);
+        }
+      }
+      if (runMetricsData.Run.Flowcell.TileNamingMethod == TileNamingMethod.Unknown)
+      {
+        RunHelper.UpdateTileNamingMethodFromData(runMetricsData);
+      }
+
+      RunMetricLogic.OnDataLoaded(runMetricsData);
+    }
+
     public static CollapsedQScoreMetricSet LoadCollapsedQualityMetrics(Stream reader, Action<int> readBytes)
     {
       // Initializing metric set with new object to ensure
