@@ -135,6 +135,11 @@ namespace Ralnedex.InterOp
         private void PopulateCyclePlot(RunMetrics runData)
         {
             var pfPlotData = PlotDataCycle.GetPlotData(runData, MetricsType.ToString(), FilterOptions, CumQScore);
+            if (pfPlotData == null)
+            {
+                ClearPlot();
+                return;
+            }
 
             PlotControl.SimplePlot.GraphObjects.Clear();
             // With FixScale set, the limits chosen by SetupXAxis and SetupYAxis are kept across
@@ -216,6 +221,11 @@ namespace Ralnedex.InterOp
         private void PopulateLanePlot(RunMetrics runData)
         {
             var pfPlotData = PlotDataLane.GetPlotData(runData, MetricsType.ToString(), FilterOptions);
+            if (pfPlotData == null)
+            {
+                ClearPlot();
+                return;
+            }
 
             PlotControl.SimplePlot.GraphObjects.Clear();
             PlotControl.SimplePlot.MaxX = pfPlotData.Axes.X.Max;
@@ -365,6 +375,11 @@ namespace Ralnedex.InterOp
         private void PopulateQScoreHistogram(RunMetrics runData)
         {
             var pfPlotData = PlotDataQscoreHistogram.GetPlotData(runData, FilterOptions);
+            if (pfPlotData == null)
+            {
+                ClearPlot();
+                return;
+            }
 
             // Existing objects are cleared first so the histogram lands at index 0 and the drag
             // line at index 1, as line_XChanged expects.

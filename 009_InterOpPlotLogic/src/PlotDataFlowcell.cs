@@ -179,25 +179,25 @@ namespace InterOp.Plot.Logic
                                     switch (metricsType)
                                     {
                                         case MetricType.Density:
-                                        case MetricType.PercentPfByLaneByTile:
                                         value = pfGridMetric.ClusterCount[xBinIdx, yBinIdx]/
                                                       runMetrics.PfGridData.LocsAreaInMm;
                                         break;
                                         case MetricType.PfDensity:
-                                        case MetricType.PercentPfBySurface:
                                             value = pfGridMetric.PfClusterCount[xBinIdx, yBinIdx]/
                                                           runMetrics.PfGridData.LocsAreaInMm;
                                             break;
                                         case MetricType.CountDensity:
-                                        case MetricType.PercentPfByTile:
                                             value = pfGridMetric.ClusterCount[xBinIdx, yBinIdx];
                                             break;
                                         case MetricType.PfCountDensity:
-                                        case MetricType.PercentPfByLane:
                                             value = pfGridMetric.PfClusterCount[xBinIdx, yBinIdx];
                                             break;
                                         case MetricType.PercentPf:
                                         case MetricType.PercentPfBySurfaceByTile:
+                                        case MetricType.PercentPfByTile:
+                                        case MetricType.PercentPfByLane:
+                                        case MetricType.PercentPfByLaneByTile:
+                                        case MetricType.PercentPfBySurface:
                                             // Zero raw clusters gives 0% instead of dividing by
                                             // zero. For example, 75 PF out of 100 raw gives 75%.
                                             value = pfGridMetric.ClusterCount[xBinIdx, yBinIdx] == 0

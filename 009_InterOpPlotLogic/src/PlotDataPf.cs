@@ -33,6 +33,10 @@ namespace InterOp.Plot.Logic
             // below reaches its default branch and throws unless that default is one of the
             // handled types.
             Enum.TryParse(metricsTypeString, true, out metricsType);
+            // The subtile grid's PercentPfBy* names are % PF figures too.
+            var percentPf = metricsType == MetricType.PercentPf || metricsType == MetricType.PercentPfByTile ||
+                            metricsType == MetricType.PercentPfByLane || metricsType == MetricType.PercentPfByLaneByTile ||
+                            metricsType == MetricType.PercentPfBySurface || metricsType == MetricType.PercentPfBySurfaceByTile;
 
             var plotData = new PlotData();
 
@@ -114,7 +118,6 @@ namespace InterOp.Plot.Logic
                         switch (metricsType)
                         {
                             case MetricType.CountDensity:
-                            case MetricType.PercentPfByTile:
                                 // Each cell counts once toward its X bin and once toward its Y
                                 // bin. For example, with a 2x3 grid, X bin 0 sums cells (0,0),
                                 // (0,1) and (0,2).
@@ -122,12 +125,10 @@ namespace InterOp.Plot.Logic
                                 intArrY[binY] += pfGridMetric.ClusterCount[binX, binY];
                                 break;
                             case MetricType.PfCountDensity:
-                            case MetricType.PercentPfByLane:
                                 intArrX[binX] += pfGridMetric.PfClusterCount[binX, binY];
                                 intArrY[binY] += pfGridMetric.PfClusterCount[binX, binY];
                                 break;
                             case MetricType.Density:
-                            case MetricType.PercentPfByLaneByTile:
                                 // Densities are per-cell counts divided by the area, so summing
                                 // along a row or column yields a total density for that strip.
                                 intArrX[binX] += pfGridMetric.ClusterCount[binX, binY] /
@@ -136,7 +137,6 @@ namespace InterOp.Plot.Logic
                                                  runMetrics.PfGridData.LocsAreaInMm;
                                 break;
                             case MetricType.PfDensity:
-                            case MetricType.PercentPfBySurface:
                                 intArrX[binX] += pfGridMetric.PfClusterCount[binX, binY] /
                                                  runMetrics.PfGridData.LocsAreaInMm;
                                 intArrY[binY] += pfGridMetric.PfClusterCount[binX, binY] /
@@ -144,6 +144,10 @@ namespace InterOp.Plot.Logic
                                 break;
                             case MetricType.PercentPf:
                             case MetricType.PercentPfBySurfaceByTile:
+                            case MetricType.PercentPfByTile:
+                            case MetricType.PercentPfByLane:
+                            case MetricType.PercentPfByLaneByTile:
+                            case MetricType.PercentPfBySurface:
                                 // note these are accumulated. Later we will convert them from integer value to Percent
                                 intArrX[binX] += pfGridMetric.ClusterCount[binX, binY];
                                 intArrY[binY] += pfGridMetric.ClusterCount[binX, binY];
@@ -161,7 +165,7 @@ namespace InterOp.Plot.Logic
                 // plus 10 of 60 gives 40/100 = 40%.
                 for (int binX = 0; binX < runMetrics.PfGridData.NumBinsX; binX++)
                 {
-                    if (metricsType == MetricType.PercentPf || metricsType == MetricType.PercentPfBySurfaceByTile)
+                    if (percentPf)
                     {
                         if (intArrX[binX] > 0)
                         {
@@ -183,7 +187,7 @@ namespace InterOp.Plot.Logic
                 // Population all Y 
                 for (int binY = 0; binY < runMetrics.PfGridData.NumBinsY; binY++)
                 {
-                    if (metricsType == MetricType.PercentPf || metricsType == MetricType.PercentPfBySurfaceByTile)
+                    if (percentPf)
                     {
                         if (intArrY[binY] > 0)
                         {

@@ -17,6 +17,11 @@ namespace InterOp.Plot.Logic
     {
         public static PlotData GetPlotData(RunMetrics runMetrics, FilterOptions filterOptions)
         {
+            if (runMetrics == null)
+            {
+                return null;
+            }
+
             var firstCycle = 1;
             // With no read filter, the range covers every cycle up to the highest extraction
             // cycle.
@@ -45,13 +50,6 @@ namespace InterOp.Plot.Logic
             series.Options.Add(BarSeriesOptions.Shifted.ToString());
             series.Title = "Q Score";
             plotData.Series.Add(series);
-
-            // runMetrics has already been dereferenced above, so this check only returns null when
-            // those earlier calls tolerated a null.
-            if (runMetrics == null)
-            {
-                return null;
-            }
 
             // GetDistribution sums the counts in millions.
             string unit = "millions";

@@ -9,7 +9,7 @@ namespace VelocityAnalysisPanelWPF
 
     class ComboBoxLogic
     {
-        public static void AddOptionsToComboBox(ComboBox myComboBox, int maxEntry, bool addAggregateOptions = false)
+        public static void AddOptionsToComboBox(ComboBox myComboBox, int maxEntry, bool addAggregateOptions = true)
         {
             // With one choice or none the box is hidden and its current items stay.
             if (maxEntry <= 1)
@@ -24,7 +24,7 @@ namespace VelocityAnalysisPanelWPF
             AddOptionsToComboBox(myComboBox, values, addAggregateOptions);
         }
 
-        public static void AddOptionsToComboBox(ComboBox myComboBox, object[] items, bool addAggregateOptions = false)
+        public static void AddOptionsToComboBox(ComboBox myComboBox, object[] items, bool addAggregateOptions = true)
         {
             myComboBox.Items.Clear();
 

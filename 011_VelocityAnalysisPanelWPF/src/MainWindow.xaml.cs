@@ -473,10 +473,11 @@ namespace VelocityAnalysisPanelWPF
                     (percent, msg) => InterOpMetrics_UpdateLoadStatus(this, new LoadMetricsEventArgs(msg, percent * 100)));
                 FileAdapter_LoadCompleted(this, new EventArgs());
             }
-            catch
+            catch (Exception ex)
             {
                 FileAdapter_LoadCompleted(this, new EventArgs());
-                throw;
+                Globals.Flowcell.FileAdapter.OnExceptionOccurred(ex);
+                return;
             }
             // The panel is populated on the UI thread only after the tab's metrics have finished
             // loading.

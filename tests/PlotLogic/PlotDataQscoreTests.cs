@@ -40,12 +40,13 @@ namespace Tests.PlotLogic
         }
 
         [Fact]
-        public void Histogram_CycleFilterShortensTheRangeAndUnknownReadThrows()
+        public void Histogram_CycleFilterShortensTheRangeUnknownReadThrowsAndNoRunGivesNoPlot()
         {
             var plot = PlotDataQscoreHistogram.GetPlotData(RunWithQscores(), new FilterOptions { Cycle = 1 });
             Assert.Equal(new[] { 0.5f, 2f }, plot.Series.Single().DataPoints.Cast<Bar>().Select(b => b.Height));
 
             Assert.Throws<System.ArgumentException>(() => PlotDataQscoreHistogram.GetPlotData(RunWithQscores(), new FilterOptions { Read = 9 }));
+            Assert.Null(PlotDataQscoreHistogram.GetPlotData(null, new FilterOptions()));
         }
 
         [Fact]

@@ -35,6 +35,8 @@ namespace Tests.PlotLogic
             var y = plot.Series[1].DataPoints.Cast<Candlestick>().ToList();
             // Bin x=0: 50% and 100%; bin x=1: 75% and 25%.
             Assert.Equal(new[] { 75f, 50f }, x.Select(c => c.P50));
+            var byTile = PlotDataPf.GetPlotData(RunWithPfGrid(), "PercentPfByTile", new FilterOptions());
+            Assert.Equal(new[] { 75f, 50f }, byTile.Series[0].DataPoints.Cast<Candlestick>().Select(c => c.P50));
             // One Y bin: count-weighted over X, 200/300 and 400/700.
             Assert.Equal((200f / 300 * 100 + 400f / 700 * 100) / 2, y.Single().P50, 3);
             Assert.Equal(new[] { 2, 2 }, plot.NumberOfPoints);
@@ -55,8 +57,8 @@ namespace Tests.PlotLogic
         [Fact]
         public void PfGrid_HeatMapHoldsEachBinOfTheSubtileViewsMetric()
         {
-            // PercentPfBySurfaceByTile is the subtile view's name for % PF.
-            var data = PlotDataFlowcell.GetPlotData(RunWithPfGrid(), MetricType.PercentPfBySurfaceByTile, new FilterOptions(), false);
+            // Each of the subtile view's PercentPfBy* names is a % PF figure.
+            var data = PlotDataFlowcell.GetPlotData(RunWithPfGrid(), MetricType.PercentPfByLane, new FilterOptions(), false);
 
             Assert.Equal(2, data.NumXBins);
             Assert.Equal(new[] { 50f }, data.TileValuesByLane[0][0][0]);
