@@ -93,6 +93,23 @@ namespace Tests.Table
         }
 
         [Fact]
+        public void AutomaticFloatBinsHoldEveryRowTheMaximumIncluded()
+        {
+            var form = new BoxPlotForm(FourColumnTable.Control());
+            form.Show();
+            var graph = FourColumnTable.Find<TableGraphControl>(form, "baseGraphControl1");
+            FourColumnTable.Find<ColumnPicker>(form, "columnPickerXAxis").SelectColumn(1, -1);
+            FourColumnTable.Find<ColumnPicker>(form, "columnPickerYAxis").SelectColumn(1, -1);
+            Func<object, string, object> field = (o, n) => o.GetType().GetField(n, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
+            // Empty bins get boxes of no rows; the five rows fill five bins, the highest value's too.
+            Func<float[]> medians = () => graph.properties.GraphObjects.Cast<object>().Where(o => o.GetType().Name == "GraphBoxPlot" && (int)field(o, "_N") > 0)
+                .Select(o => (float)field(o, "_p50")).ToArray();
+            FourColumnTable.Pump(() => medians().Length == 5);
+            Assert.Equal(new[] { 1.5f, 2f, 4f, 5f, 9f }, medians().OrderBy(m => m));
+            form.Close();
+        }
+
+        [Fact]
         public void ManualBinsAreTheRangesBetweenTheEdges()
         {
             var numeric = new BoxPlotBinForm.NumericBins();

@@ -135,6 +135,40 @@ namespace Tests.Table
             table.RunFilter();
             Assert.Equal(new[] { 0, 2 }, table.DisplayRowOrder);
         }
+
+        [Fact]
+        public void SavedFilterIsListedLoadedAndDeletedInTheFilterFolder()
+        {
+            var form = new BasicFilterForm(FourColumnTable.Control());
+            form.Show();
+            var names = FourColumnTable.Find<ComboBox>(form, "_comboBoxFilterNames");
+            var name = "TestFilter" + Guid.NewGuid().ToString("N");
+            var file = System.IO.Path.Combine(form.BaseFilterDirectory(), name + ".flt");
+            form.Filter.Text = "[ (\"Lane\" = 2 ) ]";
+            names.Text = name;
+            FourColumnTable.Find<Button>(form, "_buttonSave").PerformClick();
+            Assert.True(System.IO.File.Exists(file));
+            Assert.Contains(name, names.Items.Cast<object>());
+
+            form.Filter.Text = "[ (\"Lane\" = 3 ) ]";
+            names.SelectedItem = name;
+            FourColumnTable.Find<Button>(form, "_buttonLoad").PerformClick();
+            Assert.Equal("[ (\"Lane\" = 2 ) ]", form.Filter.Text);
+
+            // The delete asks first; the timer answers OK.
+            var answer = new Timer { Interval = 100 };
+            answer.Tick += (o, e) =>
+            {
+                foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+                    if (open != form) open.DialogResult = DialogResult.OK;
+            };
+            answer.Start();
+            FourColumnTable.Find<Button>(form, "_buttonDeleteFilter").PerformClick();
+            answer.Stop();
+            Assert.False(System.IO.File.Exists(file));
+            Assert.DoesNotContain(name, names.Items.Cast<object>());
+            form.Close();
+        }
     }
 
     [Collection("WinForms")]

@@ -1416,11 +1416,11 @@ namespace Ralnedex.Table
         TextInputForm form = new TextInputForm(false) { Text = @"Enter Name for Filter", InputValue = "" };
 
         if (DialogResult.OK != form.ShowDialog(this)) return;
-        filterName = BaseFilterDirectory() + @"\" + form.InputValue + FilterExtension;
+        filterName = Path.Combine(BaseFilterDirectory(), form.InputValue + FilterExtension);
       }
       else
       {
-        filterName = BaseFilterDirectory() + @"\" + filterName + FilterExtension;
+        filterName = Path.Combine(BaseFilterDirectory(), filterName + FilterExtension);
       }
 
       // Choosing No aborts the save and leaves the file unchanged.
@@ -1441,7 +1441,7 @@ namespace Ralnedex.Table
 
     private void buttonLoad_Click(object sender, EventArgs e)
     {
-      string filterName = BaseFilterDirectory() + @"\" + _comboBoxFilterNames.Text + FilterExtension;
+      string filterName = Path.Combine(BaseFilterDirectory(), _comboBoxFilterNames.Text + FilterExtension);
       using (StreamReader reader = new StreamReader(filterName))
       {
         string line = reader.ReadLine();
@@ -1464,7 +1464,7 @@ namespace Ralnedex.Table
       }
       else
       {
-        string filterName = BaseFilterDirectory() + @"\" + _comboBoxFilterNames.Text + FilterExtension;
+        string filterName = Path.Combine(BaseFilterDirectory(), _comboBoxFilterNames.Text + FilterExtension);
         DialogResult result = MessageBox.Show(this, @"Are you sure you want to delete Filter named '" +  _comboBoxFilterNames.Text + @"'?",
             "Delete Saved Filter", MessageBoxButtons.OKCancel);
         if (result != DialogResult.OK) return;

@@ -183,6 +183,7 @@ namespace Ralnedex.Table
             private string _name;
             private float _floatMin;
             private float _floatMax;
+            private bool _floatMaxIncluded;
             private Int32 _intVal;
             private Int32 _intMin;
             private Int32 _intMax;
@@ -220,11 +221,12 @@ namespace Ralnedex.Table
                 _intMax = maxval;
                 _name = _intMin.ToString() + " <-> " + _intMax.ToString();
             }
-            public Category(float minval, float maxval)
+            public Category(float minval, float maxval, bool maxIncluded = false)
             {
                 _type = Type.FLOAT_RANGE; 
                 _floatMin = minval;
                 _floatMax = maxval;
+                _floatMaxIncluded = maxIncluded;
                 _name = minval.ToString("F2") + " <-> " + maxval.ToString("F2");
             }
             public string Name 
@@ -242,7 +244,7 @@ namespace Ralnedex.Table
             /// obj is the cell from the first group-by column, and obj2 is the cell from the second
             /// one, or null. With obj2, only string or int first values are matched, by the
             /// combined "a_b" name. Date and float ranges include the lower bound and exclude the
-            /// upper bound.
+            /// upper bound, unless a float range was made with maxIncluded.
             /// </summary>
             public bool Fits(object obj, object obj2)
             {
@@ -293,7 +295,7 @@ namespace Ralnedex.Table
                 }
                 if (obj is float)
                 {
-                    return ((float)obj >= _floatMin) && ((float)obj < _floatMax);
+                    return ((float)obj >= _floatMin) && ((float)obj < _floatMax || _floatMaxIncluded && (float)obj == _floatMax);
                 }
                 return false;
             }
@@ -500,16 +502,17 @@ namespace Ralnedex.Table
                         }
                         // The range is split into numPoints equal bins that are closed at the
                         // bottom and open at the top. Example: min 0, max 50 gives a step of 0.5,
-                        // and the bins are [0,0.5), [0.5,1) and so on. Because Fits uses "<", the
-                        // maximum value itself falls outside the last bin and is not plotted.
+                        // and the bins are [0,0.5), [0.5,1) and so on, up to [49.5,50]: the last
+                        // bin ends at the maximum and includes it.
                         float avgTotalFloat = (maxFloat - minFloat);
                         float floatStep = avgTotalFloat / ((float)numPoints);
 
                         for (int i = 0; i < numPoints; i++)
                         {
                             DataColumn dataColumn = new DataColumn();
+                            bool last = i == numPoints - 1;
                             dataColumn.Category = new Category(minFloat + (i * floatStep),
-                                                                   minFloat + ((i + 1) * floatStep));
+                                                                   last ? maxFloat : minFloat + ((i + 1) * floatStep), last);
                             dataarray[j].DataColumns.Add(dataColumn);
                         }
                         break;
