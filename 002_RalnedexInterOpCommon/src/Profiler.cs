@@ -160,9 +160,8 @@ namespace Ralnedex.InterOp.Common
         /// <param name="activity"> The timed activity that is starting. </param>
         public static void BeginActivity(TimedActivity activity)
         {
-            // Returns early when this thread has no bound profiler and nobody is subscribed to
-            // Profile.
-            if (_threadInstance == null && !_requireThreadProfiler) return;
+            // Returns early when this thread has no bound profiler.
+            if (_threadInstance == null) return;
 			_threadInstance.BeginActivityImpl(activity, null);
         }
 
@@ -171,7 +170,7 @@ namespace Ralnedex.InterOp.Common
         /// <param name="message"> A contextual message to report with the time of the activity. </param>
         public static void BeginActivity(TimedActivity activity, string message)
         {
-            if (_threadInstance == null && !_requireThreadProfiler) return;
+            if (_threadInstance == null) return;
 			_threadInstance.BeginActivityImpl(activity, message);
         }
 
@@ -179,7 +178,7 @@ namespace Ralnedex.InterOp.Common
         /// <param name="activity"> The timed activity that is ending. </param>
         public static void EndActivity(TimedActivity activity)
         {
-            if (_threadInstance == null && !_requireThreadProfiler) return;
+            if (_threadInstance == null) return;
 			_threadInstance.EndActivityImpl(activity, null);
         }
 
@@ -188,7 +187,7 @@ namespace Ralnedex.InterOp.Common
         /// <param name="message"> A contextual message to report with the time of the activity. </param>
         public static void EndActivity(TimedActivity activity, string message)
         {
-            if (_threadInstance == null && !_requireThreadProfiler) return;
+            if (_threadInstance == null) return;
 			_threadInstance.EndActivityImpl(activity, message);
         }
 
@@ -197,7 +196,7 @@ namespace Ralnedex.InterOp.Common
         /// <param name="message"> The details of the occurrence. </param>
         public static void LogActivityMilestone(TimedActivity activity, string message)
         {
-            if (_threadInstance == null && !_requireThreadProfiler) return;
+            if (_threadInstance == null) return;
 			_threadInstance.LogActivityMilestoneImpl(activity, message);
         }
 
@@ -268,7 +267,7 @@ namespace Ralnedex.InterOp.Common
         /// </remarks>
         public static void AddContextValue(ProfileContextValue value)
         {
-            if (_threadInstance == null && !_requireThreadProfiler) return;
+            if (_threadInstance == null) return;
 			_threadInstance.AddContextValueImpl(value);
         }
 
@@ -281,7 +280,7 @@ namespace Ralnedex.InterOp.Common
         /// </remarks>
         public static void RemoveContextValue(ProfileContextValue value)
         {
-            if (_threadInstance == null && !_requireThreadProfiler) return;
+            if (_threadInstance == null) return;
             _threadInstance.RemoveContextValueImpl(value);
         }
         public void AddContextValueImpl(ProfileContextValue value)
