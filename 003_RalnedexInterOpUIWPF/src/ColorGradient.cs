@@ -276,30 +276,19 @@ namespace Ralnedex.InterOp.UI.WPF
         }
 
         /// <summary>
-        /// Counts from zero in whole steps, moving min down and max up to step multiples. A value
-        /// of 0 stays 0, and the loop count grows with |value| / step.
+        /// Moves min down and max up to the nearest step multiples. A value of 0 stays 0.
         /// </summary>
         protected static void FindMinMax(ref double min, ref double max, double step)
         {
-            double newMin = 0;
-            if (min < 0)
-                while (newMin > min)
-                    newMin -= step;
-            else if (min > 0)
-            {
-                while (newMin < min)
-                    newMin += step;
-                if (newMin > min)
-                    newMin -= step;
-            }
-            double newMax = 0;
+            double newMin = Math.Round(min / step);
+            if (newMin * step > min)
+                newMin -= 1;
+            newMin *= step;
+            double newMax = Math.Round(max / step);
 
-            if (max < 0)
-                while (newMax > max)
-                    newMax -= step;
-            else
-                while (newMax < max)
-                    newMax += step;
+            if (newMax * step < max)
+                newMax += 1;
+            newMax *= step;
 
             // Makes sure the widened maximum never falls below the original one.
             if (newMax < max)
