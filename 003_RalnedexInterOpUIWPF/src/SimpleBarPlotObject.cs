@@ -33,6 +33,7 @@ namespace Ralnedex.InterOp.UI.WPF
             // in the plot.
             _barHeights = heights;
             _barCenters = centers;
+            _color = color;
             // Bar i's width is the gap to the next centre, and the last bar reuses the previous
             // gap: centres 10, 20, 35 give widths 10, 15, 15. With fewer than two centres the
             // width list stays empty.
