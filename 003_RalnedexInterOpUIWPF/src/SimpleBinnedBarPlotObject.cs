@@ -38,8 +38,8 @@ namespace Ralnedex.InterOp.UI.WPF
             SimplePlot = parent;
             _isNova = isNova;
             parent.AddObject(this);
-            // Non-positive heights are dropped here, but the centres come from the table. Heights
-            // therefore pair with centres by position after the drop.
+            // Non-positive heights are stored as zero here, and the centres come from the table.
+            // Heights therefore pair with centres by position.
             PortOverHeights(heights);
 
             // bins must be 1 to 7. It selects row bins - 1 of the 7-row tables, so any other value
@@ -117,17 +117,18 @@ namespace Ralnedex.InterOp.UI.WPF
         }
 
         /// <summary>
-        /// Add the heights of the bars. Skip heights that are not positive
+        /// Add the heights of the bars. Heights that are not positive are stored as zero
         /// </summary>
         /// <param name="pHeights">Bins heights</param>
         private void PortOverHeights(IEnumerable<float> pHeights)
         {
             foreach (float height in pHeights)
             {
-                // Written as !(height > 0) so that NaN is dropped along with zero and negative
+                // Written as !(height > 0) so that NaN is stored as zero along with zero and negative
                 // heights.
                 if (!(height > 0))
                 {
+                    _barHeights.Add(0);
                     continue;
                 }
 
