@@ -96,9 +96,9 @@ namespace Ralnedex.InterOp.UI.WPF
                 if (value > maxVal) maxVal = value;
             }
 
-            // The maximum is floored to a whole number, so 87.6 becomes 87 and the largest values
-            // lie slightly above MaxValue.
-            _colorGradient.MaxValue = (int) Math.Floor(maxVal);
+            // The maximum is rounded up to a whole number, so 87.6 becomes 88 and the largest values
+            // lie at or slightly below MaxValue.
+            _colorGradient.MaxValue = (int) Math.Ceiling(maxVal);
             _colorGradient.MinValue = 0;
         }
 
