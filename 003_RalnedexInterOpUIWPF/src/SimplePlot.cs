@@ -400,31 +400,14 @@ namespace Ralnedex.InterOp.UI.WPF
         {
             // Ticks are anchored at zero, so the result is always a whole multiple of tickspacing.
             // For example, absmin 7 with spacing 5 gives 10, and absmin -7 gives -5.
-            var temp = 0.0;
-            // A zero or negative step would stop either loop from ever ending.
+            // A zero or negative step has no multiples to step through.
             if (tickspacing <= 0)
             {
                 return 0;
             }
 
-            if (absmin > 0)
-            {
-                // For positive input this walks up to the first multiple that is at or above
-                // absmin. The number of iterations grows with absmin / tickspacing.
-                for (; temp < absmin; temp += tickspacing)
-                {
-                }
-            }
-            else
-            {
-                for (; temp > absmin; temp -= tickspacing)
-                {
-                }
-                // The downward loop stops at the first multiple at or below absmin, so one step is
-                // added back to stay inside the range.
-                temp += tickspacing;
-            }
-            return temp;
+            // The first multiple that is at or above absmin.
+            return Math.Ceiling(absmin / tickspacing) * tickspacing;
         }
 
         /// <summary>
