@@ -63,6 +63,7 @@ namespace Ralnedex.InterOp.UI.WPF
         private bool _drawingRegion;
 
         private Rect _drawRectangle;
+        private Point _drawStart;
 
         private MouseMode _currentMode = MouseMode.Pan;
         private bool _showToolTip;
@@ -259,7 +260,7 @@ namespace Ralnedex.InterOp.UI.WPF
                 // mode or Shift is held.
                 if (CurrentMode != MouseMode.Zoom && Keyboard.Modifiers != ModifierKeys.Shift)
                 {
-                    if (CurrentMode == MouseMode.Lasso || Keyboard.GetKeyStates(Key.Z) == KeyStates.Down)
+                    if (CurrentMode == MouseMode.Lasso || Keyboard.IsKeyDown(Key.Z))
                     {
                         _drawingRegion = true;
                         _pointsList.Clear();
@@ -272,6 +273,7 @@ namespace Ralnedex.InterOp.UI.WPF
                     && (Keyboard.Modifiers == 0 || Keyboard.Modifiers == ModifierKeys.Control))
                 {
                     _drawingRect = true;
+                    _drawStart = point;
                     _drawRectangle = new Rect(point.X,
                         point.Y,
                         0,
@@ -293,6 +295,7 @@ namespace Ralnedex.InterOp.UI.WPF
         {
             // Ends axis dragging here, and OrigMouseUp ends panning.
             DraggingX = DraggingY = false;
+            _drawingRegion = _drawingRect = false;
             OrigMouseUp(args);
         }
 
@@ -325,8 +328,7 @@ namespace Ralnedex.InterOp.UI.WPF
 
             if (_drawingRect)
             {
-                _drawRectangle.Width = point.X - _drawRectangle.Left;
-                _drawRectangle.Height = point.Y - _drawRectangle.Top;
+                _drawRectangle = new Rect(_drawStart, point);
                 InvalidateVisual();
                 return;
             }
