@@ -111,6 +111,8 @@ namespace Tests.Table
         [InlineData("[ (\"Lane\" = 3 ) OR (\"Name\" has b ) ]", new[] { 0, 3, 4 })]
         [InlineData("[ !(\"Name\" = a ) AND (\"Value\" <= 5 ) ]", new[] { 0, 2 })]
         [InlineData("![ (\"Lane\" >= 2 ) ]", new[] { 1, 3 })]
+        [InlineData("[ (\"Lane\" = 2 ) NAND (\"Value\" > 3 ) ]", new[] { 1, 2, 3, 4 })]
+        [InlineData("[ (\"Lane\" <= 2 ) AND ![ (\"Name\" = a ) OR (\"Value\" > 6 ) ] ]", new[] { 0, 2 })]
         public void ParsedExpressionSelectsTheMatchingRows(string text, int[] expected)
         {
             var table = FourColumnTable.Control();
@@ -125,6 +127,8 @@ namespace Tests.Table
             var node = new LogicNode();
             node.Text = "[ (\"Lane\" = 2 ) OR (\"Name\" lacks x ) ]";
             Assert.Equal("[ (\"Lane\" = 2 ) OR (\"Name\" lacks x ) ]", node.Text);
+            node.Text = "[ (\"Name\" has a b ) AND ![ (\"Lane\" = 1 ) ] ]";
+            Assert.Equal("[ (\"Name\" has a b ) AND ![ (\"Lane\" = 1 ) ] ]", node.Text);
         }
 
         [Fact]

@@ -395,7 +395,9 @@ namespace Ralnedex.LogicEvaluation
 					// and NotEqual compare only the date part, but the orderings use the full
 					// timestamp: 10:00 on the day of a midnight comparison value is Equal and also
 					// GreaterThan.
-					DateTime comparisonTime = DateTime.Parse((string)comparisonValue);
+					DateTime comparisonTime;
+					if (!DateTime.TryParse(comparisonValue as string, out comparisonTime))
+						return false;
 					switch (comparison)
 					{
 						case LogicComparison.Equal:
@@ -457,9 +459,9 @@ namespace Ralnedex.LogicEvaluation
 				case LogicAction.NAND:
 					lastResult = true;
 					foreach (LogicNode item in nodeList)
-						if (item.Result(values))
-							return false;
-					return true;
+						if (!item.Result(values))
+							return true;
+					return false;
 				case LogicAction.OR:
 					foreach (LogicNode item in nodeList)
 						if (item.Result(values))
@@ -538,11 +540,14 @@ namespace Ralnedex.LogicEvaluation
 			if (comparisonValue is string)
 			{
 				string compString = comparisonValue as string;
+				if (compString.Length == 0)
+					return false;
 
 				// Normal comparison - test string first
 				if (compString[0] != ',')
 				{
-					if (value == Convert.ToSingle(comparisonValue))
+					float compFloat;
+					if (float.TryParse(compString, out compFloat) && value == compFloat)
 						return true;
 					return false;
 				}
@@ -552,6 +557,8 @@ namespace Ralnedex.LogicEvaluation
 				if (pos > -1)
 					return true;
 			}
+			else if (comparisonValue != null)
+				return value == comparisonValueFloat;
 			return false;
 		}
 		/// <summary>
@@ -643,6 +650,8 @@ namespace Ralnedex.LogicEvaluation
 				// Subnodes are cleared before parsing. A parse error is swallowed, leaving
 				// whatever was built up to that point.
 				nodeList.Clear();
+				invertResult = false;
+				action = LogicAction.AND;
 				try
 				{
 					AddBranch(this, value.Trim());
@@ -697,6 +706,9 @@ namespace Ralnedex.LogicEvaluation
 					// This logic handles nested open and closed brackets
 					// when they happen within a single expression
 					int openCount = 1;
+					int branchStart = i;
+					if (i > 0 && branchText[i-1] == notChar)
+						branchStart--;
 					// Counts nested brackets to find the ']' that closes this branch. Setting i to
 					// j + 1, plus the loop increment, also skips the character after ']', which
 					// Text always writes as a space.
@@ -712,7 +724,7 @@ namespace Ralnedex.LogicEvaluation
 							{
 								LogicNode newNode = new LogicNode();
 								curNode.Add(newNode);
-								AddBranch(newNode, branchText.Substring(i, j - i + 1));
+								AddBranch(newNode, branchText.Substring(branchStart, j - branchStart + 1));
 								i = j + 1;
 								break;
 							}
@@ -800,7 +812,7 @@ namespace Ralnedex.LogicEvaluation
 				test = leafText[i];
 				if (test == quoteChar)
 					inQuote = !inQuote;
-				else if (!inQuote && test == spaceChar) // Found an evaluation token
+				else if (!inQuote && test == spaceChar && tokenCount < 2) // Found an evaluation token
 				{
 					if (leafText[tokenStart] == quoteChar)
 						pieces[tokenCount++] = leafText.Substring(tokenStart+1, i-tokenStart-2);
