@@ -144,12 +144,12 @@ namespace Ralnedex.Table
       }
 
 
+      ListDisplayedSubColumns.Items.Clear();
+
       if (ListDisplayedColumns.Items.Count > 0)
       {
         ListDisplayedColumns.SelectedIndex = 0;
       }
-
-      ListDisplayedSubColumns.Items.Clear();
 
       ComboBoxOperationString.Items.Clear();
       ComboBoxOperationString.Items.AddRange(LogicNode.ComparisonSymbolsText);
@@ -213,7 +213,7 @@ namespace Ralnedex.Table
       foreach (var file in directoryInfo.GetFiles())
       {
         if (file.Extension.Equals(FilterExtension))
-          _comboBoxFilterNames.Items.Add(file.Name.Split('.')[0]);
+          _comboBoxFilterNames.Items.Add(Path.GetFileNameWithoutExtension(file.Name));
       }
     }
 
@@ -1015,8 +1015,10 @@ namespace Ralnedex.Table
     private void listDisplayedColumns_SelectedIndexChanged(object sender, System.EventArgs e)
     {
       ListDisplayedSubColumns.Items.Clear();
+      if (ListDisplayedColumns.SelectedIndex < 0) return;
 
-      if (_theTableControl.ITable.GetColumn(ListDisplayedColumns.SelectedIndex).HasSubColumns)
+      if (ListDisplayedColumns.SelectedIndex < _theTableControl.ITable.NumCols &&
+          _theTableControl.ITable.GetColumn(ListDisplayedColumns.SelectedIndex).HasSubColumns)
       {
         foreach (IColumn col in _theTableControl.ITable.GetColumn(ListDisplayedColumns.SelectedIndex).SubColumns)
         {
