@@ -238,9 +238,9 @@ namespace Ralnedex.Table
             {
                 _selectedItemsInOrder.Clear();
             }
-            if (SelectedIndicesChangedEvent != null)
             {
                 List<int> indices = new List<int>();
+                _selectedItemsInOrder.RemoveAll(entry => !lbColumns.SelectedItems.Contains(entry));
 
                 foreach (ListBoxEntry item in lbColumns.SelectedItems)
                 {
@@ -264,7 +264,10 @@ namespace Ralnedex.Table
                 // the sub-columns of the new selection.
                 UpdateSubColumns(indices);
 
-                SelectedIndicesChangedEvent(indices);
+                if (SelectedIndicesChangedEvent != null)
+                {
+                    SelectedIndicesChangedEvent(indices);
+                }
             }
             handleEnables();
         }
