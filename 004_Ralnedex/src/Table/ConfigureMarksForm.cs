@@ -500,6 +500,7 @@ namespace Ralnedex.Table
 			if (listViewMarks.SelectedItems.Count < 1)
 				return;
 
+			SynchGUIToInternal();
 			(listViewMarks.SelectedItems[0].Tag as RowMark).MarkColor = colorEditor.Color;
 			UpdateDisplay();
 		}
