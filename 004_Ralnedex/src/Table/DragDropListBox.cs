@@ -482,6 +482,7 @@ namespace Ralnedex.Table
 				if(_selectedIndices.Count == 0)
 				{
 					_selectedIndices.Add(rowIndex);
+					_changedSelection = true;
 				}
 				else
 				{
