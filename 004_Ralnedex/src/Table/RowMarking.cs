@@ -42,7 +42,8 @@ namespace Ralnedex.Table
             Initialize();
             // The static map is keyed by table control, so a menu handler can find the RowMarking
             // for its table. Dispose and the finalizer remove the entry.
-            _tableList[parentControl] = this; // So a menu item knows when selected, that it is related to us.
+            lock (_tableList.SyncRoot)
+                _tableList[parentControl] = this; // So a menu item knows when selected, that it is related to us.
         }
 
         /// <summary>
@@ -88,13 +89,21 @@ namespace Ralnedex.Table
             dispatcher = source.dispatcher;
             parentControl = source.parentControl;
             this._markedColors.Clear();
+            Hashtable copies = new Hashtable();
             foreach (RowMark mark in source._markedColors)
             {
-                _markedColors.Add(new RowMark(mark.Name, mark.MarkColor));
+                RowMark copy = new RowMark(mark.Name, mark.MarkColor);
+                _markedColors.Add(copy);
+                copies[mark] = copy;
             }
-            // Hashtable.Clone is shallow. The row entries still point at the source's RowMark
-            // objects, not at the copies made above.
-            _markedRows = (Hashtable)source._markedRows.Clone();
+            // The row entries are pointed at the copies made above, so they share the new marks.
+            _markedRows = new Hashtable();
+            IDictionaryEnumerator rowEn = source._markedRows.GetEnumerator();
+            while (rowEn.MoveNext())
+            {
+                RowMark copied = copies[rowEn.Value] as RowMark;
+                _markedRows[rowEn.Key] = (copied != null) ? copied : rowEn.Value;
+            }
             _imageList = source._imageList;
         }
 
@@ -156,8 +165,11 @@ namespace Ralnedex.Table
         ~RowMarking()
         {
             // Be sure to remove this from our static list
-            if (parentControl != null && _tableList.ContainsKey(parentControl))
-                _tableList.Remove(parentControl);
+            lock (_tableList.SyncRoot)
+            {
+                if (parentControl != null && _tableList[parentControl] == this)
+                    _tableList.Remove(parentControl);
+            }
         }
 
         /// <summary>
@@ -242,6 +254,7 @@ namespace Ralnedex.Table
                 // Make it easier to click on a colored menu item
                 // Add onDrawItem & OnMeasureItem to our items
                 item.Click += new EventHandler(markItem_Click);
+                item.OwnerDraw = true;
                 item.DrawItem += new DrawItemEventHandler(markItem_DrawItem);
                 item.MeasureItem += new MeasureItemEventHandler(OnMeasureItem);
                 markMenuBar.MenuItems.Add(item);
@@ -278,6 +291,7 @@ namespace Ralnedex.Table
                 // Make it easier to click on a colored menu item
                 // Add onDrawItem & OnMeasureItem to our items
                 item.Click += new EventHandler(clearItem_Click);
+                item.OwnerDraw = true;
                 item.DrawItem += new DrawItemEventHandler(markItem_DrawItem);
                 item.MeasureItem += new MeasureItemEventHandler(OnMeasureItem);
                 clearMenuBar.MenuItems.Add(item);
@@ -817,8 +831,11 @@ namespace Ralnedex.Table
         public void Dispose()
         {
             Clear();
-            if (parentControl != null && _tableList.ContainsKey(parentControl))
-                _tableList.Remove(parentControl);
+            lock (_tableList.SyncRoot)
+            {
+                if (parentControl != null && _tableList[parentControl] == this)
+                    _tableList.Remove(parentControl);
+            }
         }
 
         /// <summary>
@@ -924,6 +941,11 @@ namespace Ralnedex.Table
             Copy(form.RowMarks);
             DoDirty(); 
             // This may be the only instance which the current "selected" mark is still used after they changed a mark's color.
+            if (dispatcher == null)
+            {
+                UpdateObservers(false);
+                return;
+            }
             if (form.SelectedMark() == null)
             {
                 // With no selected mark, observers get an empty row map along with the current
