@@ -76,6 +76,16 @@ namespace Tests.Table
         }
 
         [Fact]
+        public void FloatColumnWithAMissingValueSortsWithTheMissingValueFirst()
+        {
+            var d = new DateTime(2024, 1, 1);
+            var table = new TableControl();
+            table.ITable = new FourColumnTable(new[] { 1, 2, 3 }, new[] { 9f, float.NaN, 1f }, new[] { "a", "b", "c" }, new[] { d, d, d });
+            table.SortByColumn(table.ITable.GetColumn(1), false, false);
+            Assert.Equal(new[] { 1, 2, 0 }, table.DisplayRowOrder);
+        }
+
+        [Fact]
         public void SortingByTheSecondKeyThenTheFirstKeepsTheSecondWithinTies()
         {
             // The sort dialog applies its keys from the last to the first.

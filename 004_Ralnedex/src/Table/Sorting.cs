@@ -49,9 +49,12 @@ namespace Ralnedex.Table
 					inarr[j] = inarr[n - 1 - j];
 					inarr[n - 1 - j] = t;
 
-					tb = inbrr[j];
-					inbrr[j] = inbrr[n - 1 - j];
-					inbrr[n - 1 - j] = tb;
+					if (inbrr != null)
+					{
+						tb = inbrr[j];
+						inbrr[j] = inbrr[n - 1 - j];
+						inbrr[n - 1 - j] = tb;
+					}
 
 				}
 				return;
@@ -232,9 +235,12 @@ namespace Ralnedex.Table
 					inarr[j] = inarr[n - 1 - j];
 					inarr[n - 1 - j] = t;
 
-					tb = inbrr[j];
-					inbrr[j] = inbrr[n - 1 - j];
-					inbrr[n - 1 - j] = tb;
+					if (inbrr != null)
+					{
+						tb = inbrr[j];
+						inbrr[j] = inbrr[n - 1 - j];
+						inbrr[n - 1 - j] = tb;
+					}
 
 				}
 				return;
@@ -381,9 +387,12 @@ namespace Ralnedex.Table
 					inarr[j] = inarr[n - 1 - j];
 					inarr[n - 1 - j] = a;
 
-					tb = inbrr[j];
-					inbrr[j] = inbrr[n - 1 - j];
-					inbrr[n - 1 - j] = tb;
+					if (inbrr != null)
+					{
+						tb = inbrr[j];
+						inbrr[j] = inbrr[n - 1 - j];
+						inbrr[n - 1 - j] = tb;
+					}
 
 				}
 				return;
@@ -535,9 +544,12 @@ namespace Ralnedex.Table
 					inarr[j] = inarr[n - 1 - j];
 					inarr[n - 1 - j] = t;
 
-					tb = inbrr[j];
-					inbrr[j] = inbrr[n - 1 - j];
-					inbrr[n - 1 - j] = tb;
+					if (inbrr != null)
+					{
+						tb = inbrr[j];
+						inbrr[j] = inbrr[n - 1 - j];
+						inbrr[n - 1 - j] = tb;
+					}
 
 				}
 				return;
@@ -696,10 +708,12 @@ namespace Ralnedex.Table
 		/**is a float array sorted?**/
 		public static bool PreSorted(float[] arr)
 		{
-			// Any comparison with NaN is false, so a NaN never makes this return false.
+			// NaN is compared as negative infinity, the place SortFloats gives it.
 			for (int i = 0; i < arr.Length - 1; i++)
 			{
-				if (arr[i] > arr[i + 1])
+				float x = System.Single.IsNaN(arr[i]) ? System.Single.NegativeInfinity : arr[i];
+				float y = System.Single.IsNaN(arr[i + 1]) ? System.Single.NegativeInfinity : arr[i + 1];
+				if (x > y)
 				{ return false; }
 			}
 
@@ -710,7 +724,9 @@ namespace Ralnedex.Table
 		{
 			for (int i = 0; i < arr.Length - 1; i++)
 			{
-				if (arr[i] < arr[i + 1])
+				float x = System.Single.IsNaN(arr[i]) ? System.Single.NegativeInfinity : arr[i];
+				float y = System.Single.IsNaN(arr[i + 1]) ? System.Single.NegativeInfinity : arr[i + 1];
+				if (x < y)
 				{ return false; }
 			}
 
@@ -763,9 +779,12 @@ namespace Ralnedex.Table
 					inarr[j] = inarr[n - 1 - j];
 					inarr[n - 1 - j] = t;
 
-					tb = inbrr[j];
-					inbrr[j] = inbrr[n - 1 - j];
-					inbrr[n - 1 - j] = tb;
+					if (inbrr != null)
+					{
+						tb = inbrr[j];
+						inbrr[j] = inbrr[n - 1 - j];
+						inbrr[n - 1 - j] = tb;
+					}
 
 				}
 				return;
@@ -910,9 +929,12 @@ namespace Ralnedex.Table
 					inarr[j] = inarr[n - 1 - j];
 					inarr[n - 1 - j] = a;
 
-					tb = inbrr[j];
-					inbrr[j] = inbrr[n - 1 - j];
-					inbrr[n - 1 - j] = tb;
+					if (inbrr != null)
+					{
+						tb = inbrr[j];
+						inbrr[j] = inbrr[n - 1 - j];
+						inbrr[n - 1 - j] = tb;
+					}
 
 				}
 				return;
