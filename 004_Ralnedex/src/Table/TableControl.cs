@@ -1026,6 +1026,7 @@ namespace Ralnedex.Table
                 int min = vScrollBar.Minimum;
                 int max = vScrollBar.Maximum;
                 panel2.Controls.Remove(vScrollBar);
+                vScrollBar.Dispose();
                 vScrollBar = new System.Windows.Forms.VScrollBar();
                 vScrollBar.Dock = DockStyle.Right;
                 vScrollBar.Location = new System.Drawing.Point(401, 0);
@@ -1047,6 +1048,7 @@ namespace Ralnedex.Table
                 int min = hScrollBar.Minimum;
                 int max = hScrollBar.Maximum;
                 panel1.Controls.Remove(hScrollBar);
+                hScrollBar.Dispose();
                 hScrollBar = new System.Windows.Forms.HScrollBar();
                 hScrollBar.Dock = DockStyle.Bottom;
                 hScrollBar.Location = new System.Drawing.Point(0, 0);
@@ -2345,7 +2347,7 @@ namespace Ralnedex.Table
                                     IColumn pc = col.ParentColumn;
                                     int old = -1;
                                     int n = -1;
-                                    for (int i = 0; i < _displaySubColOrder.Count; i++)
+                                    for (int i = 0; i < _displaySubColOrder[pc.ColIndex].Count; i++)
                                     {
                                         if (pc.SubColumns[_displaySubColOrder[pc.ColIndex][i]] == _lastColSelected)
                                         {
@@ -2456,7 +2458,7 @@ namespace Ralnedex.Table
                                 if (clickedCol != null && clickedCol.IsLink)
                                 {
                                     String dataStr = _ITable.GetDataStr(rowIndex, clickedCol.ColIndex, clickedCol.SubColIndex);
-                                    if (!(dataStr.StartsWith("\\") || dataStr.StartsWith("http:")))
+                                    if (!(dataStr.StartsWith("\\") || dataStr.StartsWith("http:") || dataStr.StartsWith("https:")))
                                     {
                                         dataStr = "http://" + dataStr;
                                     }
@@ -2534,7 +2536,7 @@ namespace Ralnedex.Table
         {
             MenuItem mi = sender as MenuItem;
             string val = mi.Text.Replace("Goto ", "");
-            if (!(val.StartsWith("\\") || val.StartsWith("http:")))
+            if (!(val.StartsWith("\\") || val.StartsWith("http:") || val.StartsWith("https:")))
             {
                 val = "http://" + val;
             }
@@ -4203,7 +4205,7 @@ namespace Ralnedex.Table
                             _rowSelected[_displayRowOrder[i]] = true;
                             if (_selectedRowIndex == -1)
                             {
-                                _selectedRowIndex = i + 1;
+                                _selectedRowIndex = _displayRowOrder[i];
                             }
                             SelectedRowShowing = true;
                             break;
