@@ -336,6 +336,13 @@ namespace Ralnedex.Table
                 }
                 drawingRect_ = false;
 
+                // A lasso of fewer than three points encloses nothing, so the selection stays as it is.
+                if (pointsList_.Count < 3)
+                {
+                    Invalidate();
+                    return;
+                }
+
                 // create a g.path out of our list of points
                 PointF[] plist = new PointF[pointsList_.Count];
                 for (int i = 0; i < pointsList_.Count; i++)
