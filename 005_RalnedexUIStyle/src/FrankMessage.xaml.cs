@@ -102,6 +102,7 @@ namespace Ralnedex.UI.Style
                 {
                     fm.ProvideResult = true;
                     fm.btnCancel.Visibility = Visibility.Visible;
+                    fm.btnOk.Visibility = Visibility.Visible;
                     // The lock stays held until the user closes the dialog, so a second caller on
                     // another thread waits here for the first message to be dismissed.
                     retval = fm.ShowDialog();
@@ -110,6 +111,7 @@ namespace Ralnedex.UI.Style
                 {
                     fm.ProvideResult = false;
                     fm.btnCancel.Visibility = Visibility.Hidden;
+                    fm.btnOk.Visibility = Visibility.Visible;
                     // Show returns at once, so the lock is released while the window is still open
                     // and the result is always false.
                     fm.Show();
