@@ -86,6 +86,17 @@ namespace Tests.IO
             Assert.Equal(new byte[] { 1, 20, 30 }, binned.QScoreBins.Select(b => b.Lower));
             Assert.Equal(new byte[] { 19, 29, 40 }, binned.QScoreBins.Select(b => b.Upper));
             Assert.Equal(new byte[] { 14, 21, 38 }, binned.QScoreBins.Select(b => b.Value));
+
+            // Version 3: 206-byte records, the 50 bins straight after lane, tile and cycle.
+            var version3 = RoundTrip(s =>
+            {
+                var w = new BinaryWriter(s);
+                w.Write((byte)3); w.Write((byte)206);
+                w.Write((ushort)1); w.Write((ushort)1101); w.Write((ushort)4);
+                foreach (var count in hist) w.Write(count);
+                w.Flush();
+            }, InterOpStreamReader.LoadQualityMetrics);
+            Assert.Equal(hist, version3.GetMetric(1, 1101, 4).QScoreHist);
         }
 
         [Fact]

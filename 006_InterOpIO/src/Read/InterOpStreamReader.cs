@@ -1141,7 +1141,7 @@ namespace InterOp.IO.Read
             // Version 3 files don't have the same q score binning as the others
             for (int baseCounter = 0; baseCounter < numBins; baseCounter++)
             {
-              metric.QScoreHist[baseCounter] = BitConverter.ToUInt32(record, 13 * sizeof(ushort) + (baseCounter * sizeof(uint)));
+              metric.QScoreHist[baseCounter] = BitConverter.ToUInt32(record, 3 * sizeof(ushort) + (baseCounter * sizeof(uint)));
             }
           }
           else if (metricSet.QScoreBins.Count > 0 && metricSet.Version < 6)
