@@ -76,6 +76,11 @@ namespace Tests.WPF
             // The cross-talk terms of channels a, c, g, t: upper-cased source channel then target.
             Assert.Equal(new[] { " Aa", " Ac", " Ca", " Cc", " Gg", " Gt", " Tg", " Tt" }, SubNames(table, "Color Matrix"));
             Assert.Equal(4f, table[0, Col(table, "Color Matrix"), 3]);
+
+            // Two channels: the whole 2x2 matrix.
+            rm.Run.Flowcell.ImageChannels = new List<string> { "red", "green" };
+            table.ConstructTable(rm, true);
+            Assert.Equal(new[] { " REDred", " REDgreen", " GREENred", " GREENgreen" }, SubNames(table, "Color Matrix"));
         }
 
         [Fact]

@@ -26,11 +26,10 @@ namespace InterOp.IO.TextWrite
 			sb.Append("Lane\tTile\tCycle");
 			foreach (int index in colorElementIndices)
 			{
-				// Each cross-talk element index addresses a 4x4 matrix in row-major order: index /
-				// 4 picks the row channel and index % 4 the column channel. Index 6 gives
-				// channels[1] + channels[2]. This needs at least four image channels, or the
-				// lookup goes out of range.
-				sb.Append("\tColorMatrix_" + channels[index / 4] + channels[index % 4]);
+				// Each cross-talk element index addresses an N x N matrix in row-major order, where
+				// N is the number of image channels: index / N picks the row channel and index % N
+				// the column channel. With four channels, index 6 gives channels[1] + channels[2].
+				sb.Append("\tColorMatrix_" + channels[index / channels.Length] + channels[index % channels.Length]);
 			}
 			
 

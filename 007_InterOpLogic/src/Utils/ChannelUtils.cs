@@ -87,15 +87,16 @@ namespace InterOp.Logic.Utils
         }
     
         /// <summary>
-        /// Returns null for anything but four channels. Walks the 4x4 matrix row by row, numbering
-        /// elements 0 to 15, and keeps those whose row and column channels fall in the same half of
-        /// the expected order. For header a,c,g,t this gives 0,1,4,5,10,11,14,15.
+        /// Returns every element of the matrix for anything but four channels. Walks the 4x4 matrix
+        /// row by row, numbering elements 0 to 15, and keeps those whose row and column channels
+        /// fall in the same half of the expected order. For header a,c,g,t this gives
+        /// 0,1,4,5,10,11,14,15.
         /// </summary>
         public static int[] GetColorMatrixCrossTalkElementIndices(String[] channelOrder)
         {
             var channels = channelOrder.Length;
             if (channels != 4)
-                return null;
+                return Enumerable.Range(0, channels * channels).ToArray();
             // Two same-half 2x2 blocks give exactly 8 indices, in ascending order.
             var diaganoalOrCrossTalk = new int[8];
             var act2ExpMapping = GetActual2ExpectedOffsetMapping(channelOrder);
