@@ -27,6 +27,8 @@ namespace Tests.Logic
             Assert.Equal(70f, lane.PrcGtQ30, 3);
             Assert.Equal(400e-9f, lane.YieldG, 12);
             Assert.Equal(1700, lane.ReadsPf);
+            Assert.Equal(2, lane.CycleStatus.ExtractedCycleRange.FirstCycle);
+            Assert.Equal(2, lane.CycleStatus.QScoredCycleRange.FirstCycle);
             Assert.Equal(70f, read1.GtQ30Percent, 3);
             Assert.Equal(1.25f, read1.ErrorRate, 4);
             Assert.Equal(100f, read1.IntensityC1, 3);

@@ -256,6 +256,9 @@ namespace InterOp.Logic.Summary
             // The read's useable cycle count is the upper bound, so the Math.Min calls below can
             // only lower it. readFilter is a 1-based read number used as an index into Reads.
             cycleSummary.ErrorCycleRange.FirstCycle = runMetrics.Run.Reads[readFilter - 1].UseableCycles; // Start w/ the max possible cycle
+            cycleSummary.ExtractedCycleRange.FirstCycle = runMetrics.Run.Reads[readFilter - 1].UseableCycles;
+            cycleSummary.CalledCycleRange.FirstCycle = runMetrics.Run.Reads[readFilter - 1].UseableCycles;
+            cycleSummary.QScoredCycleRange.FirstCycle = runMetrics.Run.Reads[readFilter - 1].UseableCycles;
 
             foreach (var metric in tileMetrics)
             {
