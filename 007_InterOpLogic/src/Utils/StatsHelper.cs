@@ -11,8 +11,8 @@ namespace InterOp.Logic.Utils
     {
 
         /// <summary>
-        /// NaN values are excluded from mean and deviation, but the list is sorted and passed to
-        /// the median with them still in it.
+        /// NaN values are excluded from mean, deviation and median; the list is still sorted in
+        /// place with them in it.
         /// </summary>
         public static StatsStruct GetStats(this List<float> data)
         {
@@ -42,7 +42,7 @@ namespace InterOp.Logic.Utils
 
             // Sorts the caller's list in place.
             data.Sort();
-            stats.Median = GetMedianForSortedList(data);
+            stats.Median = GetMedianForSortedList(data.Where(f=>!Single.IsNaN(f)).ToList());
             return stats;
         }
 
