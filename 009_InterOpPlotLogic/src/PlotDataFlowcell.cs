@@ -58,7 +58,7 @@ namespace InterOp.Plot.Logic
             // With one surface selected a lane shows one tile column per swath; otherwise both
             // surfaces are laid out, giving twice as many.
             var tilesPerLane =
-                runMetrics.SupportsMultiSurface && filterOptions.Surface != null
+                !runMetrics.SupportsMultiSurface || filterOptions.Surface != null
                     ? runMetrics.Run.Flowcell.SwathCount
                     : runMetrics.Run.Flowcell.SwathCount*2;
 
@@ -130,7 +130,7 @@ namespace InterOp.Plot.Logic
                 var tile = pair.Value;
                 // The physical position depends on whether both surfaces are laid out, so this
                 // call must match the tilesPerLane choice made in GetPlotData.
-                int tileIndexInLane = TileLogic.GetPhysicalTileLocation(tile, (filterOptions.Surface == null), runMetrics.Run.Flowcell);
+                int tileIndexInLane = TileLogic.GetPhysicalTileLocation(tile, (runMetrics.SupportsMultiSurface && filterOptions.Surface == null), runMetrics.Run.Flowcell);
                 var value = float.NaN;
 
                 switch (metricsType)

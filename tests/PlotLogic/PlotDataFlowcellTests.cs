@@ -15,12 +15,12 @@ namespace Tests.PlotLogic
 
             var data = PlotDataFlowcell.GetPlotData(run, MetricType.ClusterCount, new FilterOptions { Lane = 2 }, false);
 
-            // One surface: two columns (both surfaces laid out) of two rows per lane.
-            Assert.Equal(2, data.ColumnCount);
+            // One surface: one column of two rows per lane.
+            Assert.Equal(1, data.ColumnCount);
             Assert.Equal(2, data.RowCount);
             Assert.Equal(2f, data.TileValuesByLane[1][0][0][0]);
             Assert.Equal(4f, data.TileValuesByLane[1][1][0][0]);
-            Assert.Equal(new[] { "1101", "1102", null, null }, data.TileNamesByLane[1]);
+            Assert.Equal(new[] { "1101", "1102" }, data.TileNamesByLane[1]);
             Assert.All(data.TileNamesByLane[0], Assert.Null);
             Assert.Equal(2f, data.Axis.Min);
             Assert.Equal(4f, data.Axis.Max);
