@@ -88,8 +88,8 @@ namespace InterOp.Plot.Logic
             plotData.Axes.X.Max++;
             if (metricsType == MetricType.PercentHighQ || metricsType == MetricType.PercentQ30)
             {
-                // These percentages are plotted with a fixed maximum of 1.
-                plotData.Axes.Y.Max = 1;
+                // These percentages are plotted with a fixed maximum of 100.
+                plotData.Axes.Y.Max = 100;
             }
 
             plotData.Axes.X.Title = "Lane";
