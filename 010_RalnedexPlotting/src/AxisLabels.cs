@@ -230,6 +230,7 @@ namespace Ralnedex.Plotting
                 }
             }
            
+            g.Dispose();
             // font_ is only replaced when the search shrank it; otherwise the 12-point font stays.
             if (fntTemp.Size < font_.Size)
             {
