@@ -63,6 +63,7 @@ namespace VelocityAnalysisPanelWPF
                 // Stored in the shared settings before any data loads, so later loading and table
                 // building see the flag.
                 VelocityAnalysisPanelWPF.Properties.Settings.Default.RalnedexUseOnly = useIluminaOnly;
+                int exitCode = 1;
                 if (!System.IO.Directory.Exists(runFolder))
                 {
                     Console.WriteLine("Run folder does not exist, application is exiting");
@@ -130,15 +131,16 @@ namespace VelocityAnalysisPanelWPF
                                 break;
                         }
                         Console.WriteLine("Done!");
+                        exitCode = 0;
                     }
                     catch (Exception err)
                     {
                         Console.WriteLine("Unable to export to file: " + err.Message);
                     }
                 }
-                // Export mode always exits with code 1, including after a successful export, and
+                // Export mode exits with code 0 after a successful export and 1 otherwise, and
                 // never opens the main window.
-                this.Shutdown(1);
+                this.Shutdown(exitCode);
                 return;
             }
             // Without export arguments, -iuo is only recognised as the first or second argument
