@@ -77,7 +77,12 @@ namespace VelocityAnalysisPanelWPF
         public void UpdateData()
         {
             if (CurrentRunData == null)
+            {
+                IndexingSummaryList.Clear();
+                IndexingCountList.Clear();
+                _mappedReadsList = new List<float>();
                 return;
+            }
 
             var laneSummary = SummaryLogic.GetIndexSummary(CurrentRunData, _selectedLane + 1);
             _mappedReadsList = laneSummary.MappedReads;

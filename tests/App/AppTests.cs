@@ -202,6 +202,10 @@ namespace Tests.App
             Assert.Equal(new[] { "SelectedLane" }, changed);
             Assert.Single(model.IndexingSummaryList);
             Assert.Equal(new[] { "ACGTACGT", "TGCATGCA" }, model.IndexingCountList.Select(c => c.Index1).OrderBy(s => s));
+
+            model.InitializeData(null);
+            Assert.Empty(model.IndexingSummaryList);
+            Assert.Empty(model.IndexingCountList);
         }
 
         [Fact]
