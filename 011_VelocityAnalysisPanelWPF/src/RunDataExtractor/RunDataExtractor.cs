@@ -140,7 +140,7 @@ namespace VelocityAnalysisPanelWPF.RunDataExtractor
 
                                 premovedFilesToArchive.InsertRange(
                                     premovedFilesToArchive.Count,
-                                    PathHelpers.GetRunFiles(run, item.Item2, writer)
+                                    PathHelpers.GetRunFiles(run, Path.Combine(item.Item2, Path.GetFileName(run)), writer)
                                 );
                             }
                         }
