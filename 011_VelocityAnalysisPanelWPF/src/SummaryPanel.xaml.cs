@@ -32,9 +32,8 @@ namespace VelocityAnalysisPanelWPF
         public void ClearData()
         {
             // Child 0 is TotalHeader, declared in XAML, so only the generated cells after it are
-            // removed. RemoveRange is given a count one larger than the number of cells it
-            // removes.
-            RunGrid.Children.RemoveRange(1, RunGrid.Children.Count);
+            // removed. RemoveRange is given the number of cells after the header.
+            RunGrid.Children.RemoveRange(1, RunGrid.Children.Count - 1);
 
             ReadSummaryGrid.Children.Clear();
             // Row definitions are cleared along with the children. If they were kept, repeated
@@ -604,9 +603,8 @@ namespace VelocityAnalysisPanelWPF
 
         private void ZipButton_Click(object sender, RoutedEventArgs e)
         {
-            // An empty string means no folder has been chosen yet. A null _runFolderInfo would
-            // throw here.
-            if (_runFolderInfo.Equals(""))
+            // A null or empty string means no folder has been chosen yet.
+            if (string.IsNullOrEmpty(_runFolderInfo))
             {
                 MessageBox.Show("Please select a run folder.");
                 return;
