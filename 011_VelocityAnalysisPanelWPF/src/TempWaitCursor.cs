@@ -51,6 +51,7 @@ namespace VelocityAnalysisPanelWPF
         {
             // keep our control and make sure its Cursor isn't null
             _oldForce = control.ForceCursor;
+            _hadCursor = control.Cursor != null;
             // A null cursor is recorded as Arrow, so Dispose always has a cursor to restore and
             // pass to SetCursor.
             _oldCursor = control.Cursor != null ? control.Cursor : Cursors.Arrow;
@@ -88,9 +89,10 @@ namespace VelocityAnalysisPanelWPF
             // Set the current cursor using the Windows API
             SetCursor(hCursor.DangerousGetHandle());
 
-            // Clearing the cursor after restoring it hands cursor choice back to WPF. A second
-            // Dispose call would throw because _control is null.
-            _control.Cursor = null;
+            // When the control had no cursor of its own, clearing it after restoring hands cursor
+            // choice back to WPF. A second Dispose call would throw because _control is null.
+            if (!_hadCursor)
+                _control.Cursor = null;
             _control = null;
         }
         #endregion
@@ -99,6 +101,7 @@ namespace VelocityAnalysisPanelWPF
         FrameworkElement _control;      // control to do 'waitcursor' for
         private readonly bool _oldForce;            // previous ForceCursor property
         private readonly Cursor _oldCursor;         // previous cursor property
+        private readonly bool _hadCursor;           // whether the control had its own cursor
         #endregion
     }
 }
