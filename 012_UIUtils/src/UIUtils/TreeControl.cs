@@ -603,17 +603,17 @@ namespace UIUtils
         Draw(g);
       bm.Dispose();
 
-      float tempx = node.x;
+      float tempx = node.x + _hScrollBar1.Value;
       float tempy = node.y;
       float tempwidth = tempx + node.Width;
       float tempheight = tempy + node.Height;
 
-      int xpos = 0;
+      int xpos = _hScrollBar1.Value;
       if (tempx < _hScrollBar1.Value)
         xpos = (int)tempx;
-      if (tempwidth > _hScrollBar1.Value)
-        xpos = (int)tempwidth;
-      if (xpos > _hScrollBar1.Minimum && xpos < _hScrollBar1.Maximum)
+      if (tempwidth > _hScrollBar1.Value + _hScrollBar1.LargeChange)
+        xpos = (int)tempwidth - _hScrollBar1.LargeChange;
+      if (xpos >= _hScrollBar1.Minimum && xpos < _hScrollBar1.Maximum)
         _hScrollBar1.Value = xpos;
 
       Invalidate(true);
