@@ -32,7 +32,7 @@ namespace Ralnedex.Table
 
 			int n, i, j, k, l, ir;
 			float a, t;
-			int NaN;
+			int tempIndex;
 			int b, tb;
 			int[] istack = null;
 			int jstack = 0;
@@ -140,25 +140,25 @@ namespace Ralnedex.Table
 					// and ir = 20, k = 10.
 					k = (l + ir) >> 1;
 					t = arr[k]; arr[k] = arr[l + 1]; arr[l + 1] = t; 
-					NaN = brr[k]; brr[k] = brr[l + 1]; brr[l + 1] = NaN; 
+					tempIndex = brr[k]; brr[k] = brr[l + 1]; brr[l + 1] = tempIndex; 
 
 					if (arr[l + 1] > arr[ir] ||
 					   (arr[l + 1] == arr[ir] && brr[l + 1] > brr[ir]))
 					{ 
 						t = arr[l + 1]; arr[l + 1] = arr[ir]; arr[ir] = t;
-						NaN = brr[l + 1]; brr[l + 1] = brr[ir]; brr[ir] = NaN; 
+						tempIndex = brr[l + 1]; brr[l + 1] = brr[ir]; brr[ir] = tempIndex; 
 					}
 					if (arr[l] > arr[ir] ||
 					   (arr[l] == arr[ir] && brr[l] > brr[ir]))
 					{  
 						t = arr[l]; arr[l] = arr[ir]; arr[ir] = t;
-						NaN = brr[l]; brr[l] = brr[ir]; brr[ir] = NaN; 
+						tempIndex = brr[l]; brr[l] = brr[ir]; brr[ir] = tempIndex; 
 					}
 					if (arr[l + 1] > arr[l] ||
 					   (arr[l + 1] == arr[l] && brr[l + 1] > brr[l]))
 					{  
 						t = arr[l + 1]; arr[l + 1] = arr[l]; arr[l] = t;
-						NaN = brr[l + 1]; brr[l + 1] = brr[l]; brr[l] = NaN; 
+						tempIndex = brr[l + 1]; brr[l + 1] = brr[l]; brr[l] = tempIndex; 
 					}
 					// arr[l + 1] and arr[ir] now bound the pivot from below and above, so the
 					// do-while scans stop without an index check.
@@ -179,7 +179,7 @@ namespace Ralnedex.Table
 							  (arr[j] == a && brr[j] > b));
 						if ( j < i) { break; }
 						t = arr[i]; arr[i] = arr[j]; arr[j] = t;
-						NaN = brr[i]; brr[i] = brr[j]; brr[j] = NaN; 
+						tempIndex = brr[i]; brr[i] = brr[j]; brr[j] = tempIndex; 
 					} 
 					// The pivot goes into its final slot j. Everything left of j precedes it and
 					// everything right of j follows it.
@@ -219,7 +219,7 @@ namespace Ralnedex.Table
 			if(PreSorted(inarr))
 			{ return ; }
 
-			int n, i, j, k, l, ir, a, t, NaN;
+			int n, i, j, k, l, ir, a, t, tempIndex;
 			int b, tb;
 			int[] istack = null;
 			int jstack = 0;
@@ -299,25 +299,25 @@ namespace Ralnedex.Table
 				{ 
 					k = (l + ir) >> 1;
 					t = arr[k]; arr[k] = arr[l + 1]; arr[l + 1] = t; 
-					NaN = brr[k]; brr[k] = brr[l + 1]; brr[l + 1] = NaN; 
+					tempIndex = brr[k]; brr[k] = brr[l + 1]; brr[l + 1] = tempIndex; 
 
 					if (arr[l + 1] > arr[ir] ||
 						(arr[l + 1] == arr[ir] && brr[l + 1] > brr[ir]))
 					{ 
 						t = arr[l + 1]; arr[l + 1] = arr[ir]; arr[ir] = t;
-						NaN = brr[l + 1]; brr[l + 1] = brr[ir]; brr[ir] = NaN; 
+						tempIndex = brr[l + 1]; brr[l + 1] = brr[ir]; brr[ir] = tempIndex; 
 					}
 					if (arr[l] > arr[ir] ||
 						(arr[l] == arr[ir] && brr[l] > brr[ir]))
 					{  
 						t = arr[l]; arr[l] = arr[ir]; arr[ir] = t;
-						NaN = brr[l]; brr[l] = brr[ir]; brr[ir] = NaN; 
+						tempIndex = brr[l]; brr[l] = brr[ir]; brr[ir] = tempIndex; 
 					}
 					if (arr[l + 1] > arr[l] ||
 						(arr[l + 1] == arr[l] && brr[l + 1] > brr[l]))
 					{  
 						t = arr[l + 1]; arr[l + 1] = arr[l]; arr[l] = t;
-						NaN = brr[l + 1]; brr[l + 1] = brr[l]; brr[l] = NaN; 
+						tempIndex = brr[l + 1]; brr[l + 1] = brr[l]; brr[l] = tempIndex; 
 					}
 					i = l + 1; 
 					j = ir;
@@ -336,7 +336,7 @@ namespace Ralnedex.Table
 							(arr[j] == a && brr[j] > b));
 						if ( j < i) { break; }
 						t = arr[i]; arr[i] = arr[j]; arr[j] = t;
-						NaN = brr[i]; brr[i] = brr[j]; brr[j] = NaN; 
+						tempIndex = brr[i]; brr[i] = brr[j]; brr[j] = tempIndex; 
 					} 
 					arr[l] = arr[j]; 
 					arr[j] = a; 
@@ -370,7 +370,7 @@ namespace Ralnedex.Table
 			if(PreSorted(inarr))
 			{ return ; }
 
-			int n, i, j, k, l, ir, NaN;
+			int n, i, j, k, l, ir, tempIndex;
 			string a, t;
 			int b, tb;
 			int[] istack = null;
@@ -455,25 +455,25 @@ namespace Ralnedex.Table
 				{ 
 					k = (l + ir) >> 1;
 					a = arr[k]; arr[k] = arr[l + 1]; arr[l + 1] = a; 
-					NaN = brr[k]; brr[k] = brr[l + 1]; brr[l + 1] = NaN; 
+					tempIndex = brr[k]; brr[k] = brr[l + 1]; brr[l + 1] = tempIndex; 
 
 					if (arr[l + 1].CompareTo(arr[ir]) > 0 ||
 						(arr[l + 1].CompareTo(arr[ir]) == 0 && brr[l + 1] > brr[ir]))
 					{ 
 						a = arr[l + 1]; arr[l + 1] = arr[ir]; arr[ir] = a;
-						NaN = brr[l + 1]; brr[l + 1] = brr[ir]; brr[ir] = NaN; 
+						tempIndex = brr[l + 1]; brr[l + 1] = brr[ir]; brr[ir] = tempIndex; 
 					}
 					if (arr[l].CompareTo(arr[ir]) > 0 ||
 						(arr[l].CompareTo(arr[ir]) == 0 && brr[l] > brr[ir]))
 					{  
 						a = arr[l]; arr[l] = arr[ir]; arr[ir] = a;
-						NaN = brr[l]; brr[l] = brr[ir]; brr[ir] = NaN; 
+						tempIndex = brr[l]; brr[l] = brr[ir]; brr[ir] = tempIndex; 
 					}
 					if (arr[l + 1].CompareTo(arr[l]) > 0 ||
 						(arr[l + 1].CompareTo(arr[l]) == 0 && brr[l + 1] > brr[l]))
 					{  
 						a = arr[l + 1]; arr[l + 1] = arr[l]; arr[l] = a;
-						NaN = brr[l + 1]; brr[l + 1] = brr[l]; brr[l] = NaN; 
+						tempIndex = brr[l + 1]; brr[l + 1] = brr[l]; brr[l] = tempIndex; 
 					}
 					i = l + 1; 
 					j = ir;
@@ -492,7 +492,7 @@ namespace Ralnedex.Table
 							(arr[j].CompareTo(a) == 0 && brr[j] > b));
 						if ( j < i) { break; }
 						t = arr[i]; arr[i] = arr[j]; arr[j] = t;
-						NaN = brr[i]; brr[i] = brr[j]; brr[j] = NaN; 
+						tempIndex = brr[i]; brr[i] = brr[j]; brr[j] = tempIndex; 
 					} 
 					arr[l] = arr[j]; 
 					arr[j] = a; 
@@ -528,7 +528,7 @@ namespace Ralnedex.Table
 
 			int n, i, j, k, l, ir;
 			float a, t;
-			int NaN;
+			int tempIndex;
 			int b, tb;
 			int[] istack = null;
 			int jstack = 0;
@@ -617,7 +617,7 @@ namespace Ralnedex.Table
 				{ 
 					k = (l + ir) >> 1;
 					t = arr[k]; arr[k] = arr[l + 1]; arr[l + 1] = t; 
-					NaN = brr[k]; brr[k] = brr[l + 1]; brr[l + 1] = NaN; 
+					tempIndex = brr[k]; brr[k] = brr[l + 1]; brr[l + 1] = tempIndex; 
 
 					// Median of three with the order flipped: afterwards arr[l + 1] >= arr[l] >=
 					// arr[ir].
@@ -625,19 +625,19 @@ namespace Ralnedex.Table
 					   (arr[l + 1] == arr[ir] && brr[l + 1] > brr[ir]))
 					{ 
 						t = arr[l + 1]; arr[l + 1] = arr[ir]; arr[ir] = t;
-						NaN = brr[l + 1]; brr[l + 1] = brr[ir]; brr[ir] = NaN; 
+						tempIndex = brr[l + 1]; brr[l + 1] = brr[ir]; brr[ir] = tempIndex; 
 					}
 					if (arr[l] < arr[ir] ||
 					   (arr[l] == arr[ir] && brr[l] > brr[ir]))
 					{  
 						t = arr[l]; arr[l] = arr[ir]; arr[ir] = t;
-						NaN = brr[l]; brr[l] = brr[ir]; brr[ir] = NaN; 
+						tempIndex = brr[l]; brr[l] = brr[ir]; brr[ir] = tempIndex; 
 					}
 					if (arr[l + 1] < arr[l] ||
 					   (arr[l + 1] == arr[l] && brr[l + 1] > brr[l]))
 					{  
 						t = arr[l + 1]; arr[l + 1] = arr[l]; arr[l] = t;
-						NaN = brr[l + 1]; brr[l + 1] = brr[l]; brr[l] = NaN; 
+						tempIndex = brr[l + 1]; brr[l + 1] = brr[l]; brr[l] = tempIndex; 
 					}
 					i = l + 1; 
 					j = ir;
@@ -656,7 +656,7 @@ namespace Ralnedex.Table
 							  (arr[j] == a && brr[j] > b));
 						if ( j < i) { break; }
 						t = arr[i]; arr[i] = arr[j]; arr[j] = t;
-						NaN = brr[i]; brr[i] = brr[j]; brr[j] = NaN; 
+						tempIndex = brr[i]; brr[i] = brr[j]; brr[j] = tempIndex; 
 					} 
 					arr[l] = arr[j]; 
 					arr[j] = a; 
@@ -763,7 +763,7 @@ namespace Ralnedex.Table
 			if(PreRevSorted(inarr))
 			{ return ; }
 
-			int n, i, j, k, l, ir, a, t, NaN;
+			int n, i, j, k, l, ir, a, t, tempIndex;
 			int b, tb;
 			int[] istack = null;
 			int jstack = 0;
@@ -843,25 +843,25 @@ namespace Ralnedex.Table
 				{ 
 					k = (l + ir) >> 1;
 					t = arr[k]; arr[k] = arr[l + 1]; arr[l + 1] = t; 
-					NaN = brr[k]; brr[k] = brr[l + 1]; brr[l + 1] = NaN; 
+					tempIndex = brr[k]; brr[k] = brr[l + 1]; brr[l + 1] = tempIndex; 
 
 					if (arr[l + 1] < arr[ir] ||
 						(arr[l + 1] == arr[ir] && brr[l + 1] > brr[ir]))
 					{ 
 						t = arr[l + 1]; arr[l + 1] = arr[ir]; arr[ir] = t;
-						NaN = brr[l + 1]; brr[l + 1] = brr[ir]; brr[ir] = NaN; 
+						tempIndex = brr[l + 1]; brr[l + 1] = brr[ir]; brr[ir] = tempIndex; 
 					}
 					if (arr[l] < arr[ir] ||
 						(arr[l] == arr[ir] && brr[l] > brr[ir]))
 					{  
 						t = arr[l]; arr[l] = arr[ir]; arr[ir] = t;
-						NaN = brr[l]; brr[l] = brr[ir]; brr[ir] = NaN; 
+						tempIndex = brr[l]; brr[l] = brr[ir]; brr[ir] = tempIndex; 
 					}
 					if (arr[l + 1] < arr[l] ||
 						(arr[l + 1] == arr[l] && brr[l + 1] > brr[l]))
 					{  
 						t = arr[l + 1]; arr[l + 1] = arr[l]; arr[l] = t;
-						NaN = brr[l + 1]; brr[l + 1] = brr[l]; brr[l] = NaN; 
+						tempIndex = brr[l + 1]; brr[l + 1] = brr[l]; brr[l] = tempIndex; 
 					}
 					i = l + 1; 
 					j = ir;
@@ -880,7 +880,7 @@ namespace Ralnedex.Table
 							(arr[j] == a && brr[j] > b));
 						if ( j < i) { break; }
 						t = arr[i]; arr[i] = arr[j]; arr[j] = t;
-						NaN = brr[i]; brr[i] = brr[j]; brr[j] = NaN; 
+						tempIndex = brr[i]; brr[i] = brr[j]; brr[j] = tempIndex; 
 					} 
 					arr[l] = arr[j]; 
 					arr[j] = a; 
@@ -912,7 +912,7 @@ namespace Ralnedex.Table
 			if(PreRevSorted(inarr))
 			{ return ; }
 
-			int n, i, j, k, l, ir, NaN;
+			int n, i, j, k, l, ir, tempIndex;
 			string a, t;
 			int b, tb;
 			int[] istack = null;
@@ -996,25 +996,25 @@ namespace Ralnedex.Table
 				{ 
 					k = (l + ir) >> 1;
 					a = arr[k]; arr[k] = arr[l + 1]; arr[l + 1] = a; 
-					NaN = brr[k]; brr[k] = brr[l + 1]; brr[l + 1] = NaN; 
+					tempIndex = brr[k]; brr[k] = brr[l + 1]; brr[l + 1] = tempIndex; 
 
 					if (arr[l + 1].CompareTo(arr[ir]) < 0 ||
 						(arr[l + 1].CompareTo(arr[ir]) == 0 && brr[l + 1] < brr[ir]))
 					{ 
 						a = arr[l + 1]; arr[l + 1] = arr[ir]; arr[ir] = a;
-						NaN = brr[l + 1]; brr[l + 1] = brr[ir]; brr[ir] = NaN; 
+						tempIndex = brr[l + 1]; brr[l + 1] = brr[ir]; brr[ir] = tempIndex; 
 					}
 					if (arr[l].CompareTo(arr[ir]) < 0 ||
 						(arr[l].CompareTo(arr[ir]) == 0 && brr[l] < brr[ir]))
 					{  
 						a = arr[l]; arr[l] = arr[ir]; arr[ir] = a;
-						NaN = brr[l]; brr[l] = brr[ir]; brr[ir] = NaN; 
+						tempIndex = brr[l]; brr[l] = brr[ir]; brr[ir] = tempIndex; 
 					}
 					if (arr[l + 1].CompareTo(arr[l]) < 0 ||
 						(arr[l + 1].CompareTo(arr[l]) == 0 && brr[l + 1] < brr[l]))
 					{  
 						a = arr[l + 1]; arr[l + 1] = arr[l]; arr[l] = a;
-						NaN = brr[l + 1]; brr[l + 1] = brr[l]; brr[l] = NaN; 
+						tempIndex = brr[l + 1]; brr[l + 1] = brr[l]; brr[l] = tempIndex; 
 					}
 					i = l + 1; 
 					j = ir;
@@ -1033,7 +1033,7 @@ namespace Ralnedex.Table
 							(arr[j].CompareTo(a) == 0 && brr[j] < b));
 						if ( j < i) { break; }
 						t = arr[i]; arr[i] = arr[j]; arr[j] = t;
-						NaN = brr[i]; brr[i] = brr[j]; brr[j] = NaN; 
+						tempIndex = brr[i]; brr[i] = brr[j]; brr[j] = tempIndex; 
 					} 
 					arr[l] = arr[j]; 
 					arr[j] = a; 
