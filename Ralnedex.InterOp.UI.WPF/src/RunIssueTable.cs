@@ -162,7 +162,7 @@ namespace Ralnedex.InterOp.UI.WPF
         }
         
     }
-#if OLDER_METRICS_TABLE // older copy of Ralnedex.InterOp.MetricsTable (001), which is the one built
+#if OLDER_METRICS_TABLE // older copy of Ralnedex.InterOp.MetricsTable, which is the one built
     /// <summary>
     ///     Implements the <see cref="ITable" /> interface for the <see cref="RunMetrics" />
     /// </summary>
