@@ -65,9 +65,8 @@ namespace Ralnedex.InterOp.UI.WPF
         public override double GetMaxXVal()
         {
             var x = 1.0f;
-            foreach (float mCenter in _barCenters)
+            foreach (float center in _barCenters)
             {
-                float center = mCenter;
                 if (center > x)
                     x = center;
             }
@@ -86,9 +85,8 @@ namespace Ralnedex.InterOp.UI.WPF
                 return 0;
             }
             var x = _barCenters[0];
-            foreach (float mCenter in _barCenters)
+            foreach (float center in _barCenters)
             {
-                float center = mCenter;
                 if (center < x)
                     x = center;
             }
@@ -113,9 +111,8 @@ namespace Ralnedex.InterOp.UI.WPF
         public override double GetMaxYVal()
         {
             var y = 1.0f;
-            foreach (float mHeight in _barHeights)
+            foreach (float height in _barHeights)
             {
-                float height = mHeight;
                 if (height > y)
                     y = height;
             }

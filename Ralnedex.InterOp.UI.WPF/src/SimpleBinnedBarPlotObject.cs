@@ -132,8 +132,7 @@ namespace Ralnedex.InterOp.UI.WPF
                     continue;
                 }
 
-                var phigh = height;
-                _barHeights.Add(phigh);
+                _barHeights.Add(height);
             }
         }
 
@@ -288,9 +287,8 @@ namespace Ralnedex.InterOp.UI.WPF
         {
             // Starting at 1 keeps the result at least 1, including when there are no bars.
             var x = 1.0f;
-            foreach (float mCenter in _barCenters)
+            foreach (float center in _barCenters)
             {
-                float center = mCenter;
                 if (center > x)
                     x = center;
             }
@@ -310,9 +308,8 @@ namespace Ralnedex.InterOp.UI.WPF
                 return 0;
             }
             var x = _barCenters[0];
-            foreach (float mCenter in _barCenters)
+            foreach (float center in _barCenters)
             {
-                float center = mCenter;
                 if (center < x)
                     x = center;
             }
@@ -339,9 +336,8 @@ namespace Ralnedex.InterOp.UI.WPF
             // Starting at 1 keeps the result at least 1 when the list is empty or all heights are
             // below 1.
             var y = 1.0f;
-            foreach (float mHeight in _barHeights)
+            foreach (float height in _barHeights)
             {
-                float height = mHeight;
                 if (height > y)
                     y = height;
             }

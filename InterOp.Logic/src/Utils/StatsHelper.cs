@@ -20,8 +20,7 @@ namespace InterOp.Logic.Utils
             int count = 0;
             foreach(float val in data.Where(f=>!Single.IsNaN(f)))
             {
-                float time = val;
-                stats.Mean += time;
+                stats.Mean += val;
                 count++;
             }
             if(count > 0)
@@ -30,8 +29,7 @@ namespace InterOp.Logic.Utils
             }
             foreach(float val in data.Where(f=>!Single.IsNaN(f)))
             {
-                float time = val;
-                stats.Dev += (time - stats.Mean) * (time - stats.Mean);
+                stats.Dev += (val - stats.Mean) * (val - stats.Mean);
             }
             // Dev is the sample standard deviation (divides by count - 1); with one value it stays
             // at 0.
