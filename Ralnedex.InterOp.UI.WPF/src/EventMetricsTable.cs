@@ -112,8 +112,8 @@ namespace Ralnedex.InterOp.UI.WPF
             _tableList.Sort((a, b) =>
             {
                 int cy = a.Cycle - b.Cycle;
-                // PointTicks is a float, so Math.Sign is used instead of casting the difference to
-                // int. A cast would drop fractions, so a gap of 0.4 ticks would compare as equal.
+                // PointTicks is a long, so Math.Sign is used instead of casting the difference to
+                // int. A cast would overflow for gaps of more than int.MaxValue ticks (about 3.6 minutes).
                 return cy != 0 ? cy : Math.Sign(a.PointTicks-b.PointTicks);
             });
 
@@ -264,14 +264,14 @@ namespace Ralnedex.InterOp.UI.WPF
                     case 0: return x.Lane;
                     case 1: return x.Tile;
                     case 2: return x.Cycle;
-                    // The elapsed values are returned as float to match the Float type declared
-                    // for columns 3 and 4.
+                    // The elapsed values and point ticks are returned as float to match the Float
+                    // type declared for columns 3, 4 and 6.
                     case 3: return (float)x.ElapsedMilliseconds;
                     case 4: return (float)x.ElapsedTicks;
                     // The event type is shown by its enum name because column 5 is declared as
                     // String.
                     case 5: return x.EventType.ToString();
-                    case 6: return x.PointTicks;
+                    case 6: return (float)x.PointTicks;
                     case 7: return x.PointTime;
                     case 8: return x.Value;
                     case 9: return x.Surface;

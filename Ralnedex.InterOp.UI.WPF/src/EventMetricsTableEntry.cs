@@ -36,7 +36,7 @@ namespace Ralnedex.InterOp.UI.WPF
         /// <summary>
         ///  The time stamp point value of the event in .net ticks
         /// </summary>
-        public float PointTicks { get; set; }
+        public long PointTicks { get; set; }
 
         /// <summary>
         /// Event specific value

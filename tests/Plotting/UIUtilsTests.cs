@@ -118,6 +118,10 @@ namespace Tests.Plotting
             Assert.False(fpwt.Visible);
             // 50% of the inner (20..40) range is 30, and 30% of the outer (0..50) range is 15.
             Assert.Equal(15, fpwt.CalculateProgress(50));
+
+            // Work that throws closes the dialog and the exception reaches the caller of Start.
+            var failing = new FormProgressWithThread((f, args) => { throw new InvalidOperationException("no data"); });
+            Assert.Equal("no data", Assert.Throws<InvalidOperationException>(() => failing.Start()).Message);
         }
     }
 }

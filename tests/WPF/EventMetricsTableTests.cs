@@ -22,11 +22,14 @@ namespace Tests.WPF
             rm.EventData.AddMetric(Event(2102, 1, EventType.BASECALLS_HANDOFF_WAIT, 50, 1000));
             rm.EventData.AddMetric(Event(1101, 2, EventType.URAP_INT_READ, 20, 3000));
             rm.EventData.AddMetric(Event(1101, 1, EventType.CycleStarted, 0, 2000));
+            // A day and more after the first event, 1000 ticks apart, given in reverse order.
+            rm.EventData.AddMetric(Event(1101, 2, EventType.CycleStarted, 0, 1000000002000));
+            rm.EventData.AddMetric(Event(2102, 2, EventType.CycleStarted, 0, 1000000001000));
 
             var table = new EventMetricsTable();
             table.ConstructTable(rm);
 
-            Assert.Equal(4, table.NumRows);
+            Assert.Equal(6, table.NumRows);
             Assert.Equal(13, table.NumCols);
             // Cycle 1 first, in time order; times count from the earliest event.
             Assert.Equal(2102, table[0, 1]);
@@ -38,6 +41,7 @@ namespace Tests.WPF
             Assert.Equal(2, table[3, 2]);
             Assert.Equal(2, table[0, 9]);   // tile 2102 is on surface 2
             Assert.Equal(EventType.URAP_INT_READ, table.GetEntry(3).EventType);
+            Assert.Equal(1000, table.GetEntry(5).PointTicks - table.GetEntry(4).PointTicks);
 
             Assert.Equal(new[] { 40.0, 0.0 }, table.AverageBasecallingPerCycle);
             Assert.Equal(new[] { 0.0, 20.0 }, table.AverageIntensityFileReadingPerCycleGraphPointSet);

@@ -191,6 +191,7 @@ namespace Ralnedex.Plotting
 				{
 					markColor = _tableControl.EventDispatcher.TheMarkings.GetMarkedRow(row).MarkColor;
 				}
+				_gps.setColorForIndexWithLookup(row, markColor);
 			}
 			baseGraph_.Redraw();
 		}

@@ -112,9 +112,9 @@ namespace Ralnedex.Table
             if (colIndices.Count < 1 || colIndices.Count > 2)
                 return false;
 
-            // A parent column is only usable once one of its sub-columns is picked. Only the first
-            // group-by column is checked this way.
-            if ((this._tableControl.ITable.GetColumn(colIndices[0]).Type == TableColumnType.PARENT) &&
+            // A parent column is only usable once one of its sub-columns is picked. Every group-by
+            // column is checked this way.
+            if (colIndices.Exists(c => this._tableControl.ITable.GetColumn(c).Type == TableColumnType.PARENT) &&
                 (this.columnPickerXAxis.SelectedSubColIndex == -1))
             {
                 return false;
@@ -189,6 +189,8 @@ namespace Ralnedex.Table
             private Int32 _intMax;
             private DateTime _dateMin;
             private DateTime _dateMax;
+            private Category _first;
+            private Category _second;
             public Category()
             { 
             }
@@ -207,6 +209,16 @@ namespace Ralnedex.Table
                 {
                     _name += " " + dateMin.Hour.ToString("00");
                 }
+            }
+            /// <summary>
+            /// The "first_second" category of two group-by columns: a row fits when its first cell
+            /// fits first and its second cell fits second.
+            /// </summary>
+            public Category(Category first, Category second)
+                : this(first.Name + "_" + second.Name)
+            {
+                _first = first;
+                _second = second;
             }
             public Category(Int32 val)
             {
@@ -242,12 +254,14 @@ namespace Ralnedex.Table
             }
             /// <summary>
             /// obj is the cell from the first group-by column, and obj2 is the cell from the second
-            /// one, or null. With obj2, only string or int first values are matched, by the
-            /// combined "a_b" name. Date and float ranges include the lower bound and exclude the
-            /// upper bound, unless a float range was made with maxIncluded.
+            /// one, or null. A category of two group-by columns matches each cell against its own
+            /// part. Date and float ranges include the lower bound and exclude the upper bound,
+            /// unless a float range was made with maxIncluded.
             /// </summary>
             public bool Fits(object obj, object obj2)
             {
+                if (_first != null)
+                    return _first.Fits(obj, null) && _second.Fits(obj2, null);
                 string obj2str = null;
                 if (obj2 != null)
                 {
@@ -380,6 +394,7 @@ namespace Ralnedex.Table
             for (int j = 0; j < xaxis.Count; j++)
             {
                 col = xaxis[j];
+                subCol = -1;
                 dataarray[j] = new Data();
                 xAxisColumns[j] = _tableControl.ITable.GetColumn(col);
                 firstname += xAxisColumns[j].Name;
@@ -615,8 +630,8 @@ namespace Ralnedex.Table
             Data data = xAxisData[0];
 
             // With two group-by columns, the cross product of both category lists becomes the
-            // plotted columns. Each is named "first_second" so that Category.Fits can match it by
-            // string from the two cell values.
+            // plotted columns. Each is named "first_second" and Category.Fits matches each of the
+            // two cell values against its own part.
             if (xAxisData.Length > 1)
             {
                 data = new Data();
@@ -626,7 +641,7 @@ namespace Ralnedex.Table
                     foreach (DataColumn dc2 in xAxisData[1].DataColumns)
                     {
                         DataColumn dc3 = new DataColumn();
-                        dc3.Category = new Category(dc.Category.Name + "_" + dc2.Category.Name);
+                        dc3.Category = new Category(dc.Category, dc2.Category);
                         data.DataColumns.Add(dc3);
                     }
                 }
@@ -821,10 +836,13 @@ namespace Ralnedex.Table
 
             // The padding is a tenth of the Y range plus 0.1, so a single value still gets a
             // non-zero span. Example: values 10 to 20 give the axis 8.9 to 21.1. If no values were
-            // collected, minY and maxY keep their starting extremes.
-            float extra = .1f + (maxY - minY) / 10f;
-            baseGraphControl1.MinY = minY - extra;
-            baseGraphControl1.MaxY = maxY + extra;
+            // collected, the Y axis keeps its previous range.
+            if (minY <= maxY)
+            {
+                float extra = .1f + (maxY - minY) / 10f;
+                baseGraphControl1.MinY = minY - extra;
+                baseGraphControl1.MaxY = maxY + extra;
+            }
 
             RedrawGraphs();
 

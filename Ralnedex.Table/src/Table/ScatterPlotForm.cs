@@ -363,6 +363,9 @@ namespace Ralnedex.Table
                     {
                         currentMarking = (string)_tableControl.ITable[i, ZColumnIndex];
                     }
+                    // An empty cell gets no colour of its own; its point stays blue.
+                    if (currentMarking == null)
+                        continue;
                     if (!ds.ContainsKey(currentMarking))
                     {
                         currentRange = new DataRange();
@@ -1037,12 +1040,16 @@ namespace Ralnedex.Table
             }
 
 
-            _gps.createReverseLookup();
-            for (int i = 0; i < _gps.points.Count; i++)
+            // The worker clears and fills the point set and Ranges under the same lock.
+            lock (_gps)
             {
-                int index = _gps.GetIndex(i);
-                Color pointColor = GetPointColor(index);
-                _gps.setColorForIndexWithLookup(index, pointColor);
+                _gps.createReverseLookup();
+                for (int i = 0; i < _gps.points.Count; i++)
+                {
+                    int index = _gps.GetIndex(i);
+                    Color pointColor = GetPointColor(index);
+                    _gps.setColorForIndexWithLookup(index, pointColor);
+                }
             }
             baseGraph.Redraw();
 

@@ -34,6 +34,10 @@ namespace Ralnedex.UI.Utils
 		private System.Windows.Forms.Button buttonCancel;
         private object[] _userArgs;
         /// <summary>
+        /// What the work method threw, raised again by Start on the caller's thread.
+        /// </summary>
+        private System.Runtime.ExceptionServices.ExceptionDispatchInfo _userException;
+        /// <summary>
         /// Starts true so any close before ProgressComplete runs counts as a user cancel.
         /// ProgressComplete clears it, so the close it makes itself is not treated as an abort.
         /// </summary>
@@ -108,9 +112,12 @@ namespace Ralnedex.UI.Utils
             {
                 _userAction(this,_userArgs);
             }
+            catch (Exception e) {
+                _userException = System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e);
+            }
             finally {
-                // In finally so the dialog closes even when the work throws. The exception still
-                // leaves the worker thread afterwards.
+                // In finally so the dialog closes even when the work throws. Start then throws the
+                // exception on the caller's thread.
                 this.ProgressComplete();
             }
         }
@@ -132,6 +139,7 @@ namespace Ralnedex.UI.Utils
             // Skipped when the button already reads Done. UpdateProgress also sets Done once the
             // bar reaches its maximum, so a cancel at 100% is not reported as an abort.
             if (_abort && !buttonCancel.Text.Equals(buttonTextDone) && OnAbortingEvent != null) OnAbortingEvent(this,new EventArgs());
+            if (_userException != null) _userException.Throw();
         }
 		/// <summary>
 		/// Clean up any resources being used.
