@@ -35,8 +35,8 @@ namespace Ralnedex.InterOp.UI.WPF
             _barCenters = centers;
             _color = color;
             // Bar i's width is the gap to the next centre, and the last bar reuses the previous
-            // gap: centres 10, 20, 35 give widths 10, 15, 15. With fewer than two centres the
-            // width list stays empty.
+            // gap: centres 10, 20, 35 give widths 10, 15, 15. A lone bar is one unit wide, and
+            // with no centres the width list stays empty.
             for (int i = 0; i < centers.Count - 1; ++i)
             {
                 _barWidths.Add(centers[i + 1] - centers[i]);
@@ -44,6 +44,10 @@ namespace Ralnedex.InterOp.UI.WPF
             if (centers.Count > 1)
             {
                 _barWidths.Add(_barWidths[centers.Count - 2]);
+            }
+            else if (centers.Count == 1)
+            {
+                _barWidths.Add(1.0f);
             }
         }
 

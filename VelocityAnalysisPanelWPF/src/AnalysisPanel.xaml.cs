@@ -365,6 +365,12 @@ namespace VelocityAnalysisPanelWPF
                 ComboBoxLogic.AddOptionsToComboBox(CycleBaseComboBox, Enum.GetNames(typeof(Base)), true);
                 ComboBoxLogic.AddOptionsToComboBox(CycleChannelComboBox, Globals.Flowcell.RunData == null ? Enum.GetNames(typeof(Base)) : Globals.Flowcell.RunData.Run.Flowcell.ImageChannels.ToArray(), true);
 
+                // Cycle choices for the chart and the Q histogram are rebuilt before the plots are
+                // drawn, so the plots use the first entry that the boxes then show.
+                ComboBoxLogic.AddOptionsToComboBox(ChartCycleComboBox, Globals.Flowcell.RunData == null ? 1 : Globals.Flowcell.RunData.GetMaxCycle(MetricType.Intensity), false);
+
+                ComboBoxLogic.AddOptionsToComboBox(QHistCycleComboBox, Globals.Flowcell.RunData == null ? 1 : Globals.Flowcell.RunData.GetMaxCycle(MetricType.QScoreHistogram), true);
+
                 // update plots
                 PopulateChartControl();
                 PopulateCycleControl(); 
@@ -375,12 +381,6 @@ namespace VelocityAnalysisPanelWPF
                 PopulateLaneControl();
                 PopulateQScoreHistogram();
                 PopulateQScoreHeatmap();
-                // Cycle choices for the chart and the Q histogram are rebuilt after the plots are
-                // drawn. The chart plot above uses the selection from before this rebuild.
-                ComboBoxLogic.AddOptionsToComboBox(ChartCycleComboBox, Globals.Flowcell.RunData == null ? 1 : Globals.Flowcell.RunData.GetMaxCycle(MetricType.Intensity), false);
-
-                ComboBoxLogic.AddOptionsToComboBox(QHistCycleComboBox, Globals.Flowcell.RunData == null ? 1 : Globals.Flowcell.RunData.GetMaxCycle(MetricType.QScoreHistogram), true);
-
                 DataLaneControl.LaneCount = laneCount;
                 
             }

@@ -177,6 +177,9 @@ namespace VelocityAnalysisPanelWPF
 
         private void LoadDataWithProgressBar()
         {
+            // The tabs are disabled while a run or a tab loads, so F5, Return, Browse or a drop
+            // then start no second load.
+            if (!_TabControl.IsEnabled) return;
             var runFolder = RunFolderTextBox.Text;
 
             // A folder counts as a run only if its RunInfo.xml exists; otherwise any data loaded
