@@ -262,17 +262,6 @@ namespace Ralnedex.Table
             {
                 if (_first != null)
                     return _first.Fits(obj, null) && _second.Fits(obj2, null);
-                string obj2str = null;
-                if (obj2 != null)
-                {
-                    if (obj2 is string)
-                        obj2str = (string) obj2;
-                    else if (obj2 is Int32)
-                    {
-                        Int32 val = (Int32)obj2;
-                        obj2str = val.ToString();
-                    }
-                }
                 if (obj is DateTime)
                 {
                     DateTime val = (DateTime)obj;
@@ -281,31 +270,17 @@ namespace Ralnedex.Table
                 if (obj is string)
                 {
                     string val = (string)obj;
-                    if (obj2str == null)
-                    {
-                        return val == _name;
-                    }
-                    else
-                    {
-                        return (val + "_" + obj2str) == _name;
-                    }
+                    return val == _name;
                 }
                 if (obj is int)
                 {
-                    if (obj2str == null)
+                    if (this._type == Type.INT)
                     {
-                        if (this._type == Type.INT)
-                        {
-                            return (_intVal == (int)obj);
-                        }
-                        // A category made by ConvertToInt, or by the int-range constructor, ends
-                        // up here; the upper bound is excluded.
-                        return ((int)obj >= _intMin) && ((int)obj < _intMax);
+                        return (_intVal == (int)obj);
                     }
-                    else
-                    {
-                        return (this._name == ((int)obj).ToString() + "_" + obj2str);
-                    }
+                    // A category made by ConvertToInt, or by the int-range constructor, ends
+                    // up here; the upper bound is excluded.
+                    return ((int)obj >= _intMin) && ((int)obj < _intMax);
                 }
                 if (obj is float)
                 {
